@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using LORVAVEX.PROCNASA.DataAccess;
-using LORVAVEX.PROCNASA.LogicLayer;
 using System.Text;
 
 public class CLS_ListanegraDAO

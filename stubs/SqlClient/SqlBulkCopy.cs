@@ -1,0 +1,40 @@
+// Stand-in for System.Data.SqlClient.SqlBulkCopy (SQL Server only), compiled into the business layer so
+// the compiler prefers it (CS0436). It copies a DataTable into the named MariaDB table by column order
+// through MySqlConnector's MySqlBulkCopy, leaving the identity column CVE_ENC to the server.
+using System;
+using System.Data;
+using MySqlConnector;
+
+namespace System.Data.SqlClient
+{
+    public sealed class SqlBulkCopy : IDisposable
+    {
+        private readonly string connectionString;
+
+        public SqlBulkCopy(string connectionString)
+        {
+            this.connectionString = connectionString;
+        }
+
+        public string DestinationTableName { get; set; }
+        public int BulkCopyTimeout { get; set; }
+
+        public void WriteToServer(DataTable table)
+        {
+            var builder = new MySqlConnectionStringBuilder(connectionString) { AllowLoadLocalInfile = true };
+            using (var connection = new MySqlConnection(builder.ConnectionString))
+            {
+                connection.Open();
+                var copy = new MySqlBulkCopy(connection) { DestinationTableName = DestinationTableName, BulkCopyTimeout = BulkCopyTimeout };
+                for (int i = 0; i < table.Columns.Count; i++)
+                    if (table.Columns[i].ColumnName != "CVE_ENC")
+                        copy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(i, table.Columns[i].ColumnName));
+                copy.WriteToServer(table);
+            }
+        }
+
+        public void Close() { }
+
+        public void Dispose() { }
+    }
+}
