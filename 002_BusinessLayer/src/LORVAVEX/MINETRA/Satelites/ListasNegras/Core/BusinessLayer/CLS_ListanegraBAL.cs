@@ -52,7 +52,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
         int PosicionTipo = 0;
         string ListExcelNoEncontrados = "";
         string ArchivoXMLNoEncontrados = "";
-        string DirErroresArt = "";
+        public string DirErroresArt = "";
         bool ErrorImportacion = false;
         string UltimaVersionLN69B_BD = "0";
         string UltimaVersionLN69_BD = "0";

@@ -334,6 +334,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
 
                 ProcesoActual = "Cargando datos de configuracion."; IDProcesoActual = "1";
                 LoadConfig(ref result, ref listasBAL, ref listaDAL);
+                listasBAL.DirErroresArt = Carpeta_nombre;
                 // Each step below follows the same contract: it catches its own exceptions,
                 // records them with AddError and clears result. The throw after each step stops
                 // the pipeline at the first failed step.
