@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Mail;
+using System.Text;
 
 namespace LORVAVEX.PROCNASA.BusinessLayer
 {
@@ -10,7 +11,7 @@ namespace LORVAVEX.PROCNASA.BusinessLayer
         public static void SendEmailMessage(string server, int port, string user, string password, string sender, string displayFrom,
             List<string> to, string subject, string body, bool highPriority, bool isBodyHtml, List<string> attachments, bool ssl, List<string> cc)
         {
-            using (var message = new MailMessage { From = new MailAddress(sender, displayFrom), Subject = subject, Body = body, IsBodyHtml = isBodyHtml })
+            using (var message = new MailMessage { From = new MailAddress(sender, displayFrom), Subject = subject, Body = body, IsBodyHtml = isBodyHtml, BodyEncoding = Encoding.UTF8, SubjectEncoding = Encoding.UTF8 })
             {
                 if (highPriority) message.Priority = MailPriority.High;
                 foreach (string address in to) if (!string.IsNullOrWhiteSpace(address)) message.To.Add(address.Trim());
