@@ -2,8 +2,8 @@
 // Usage: ServerZero.exe [OPTION [PROCESSID]]
 // Listens on localhost:3578 (the port the plug-in's process info names), calls
 // CLS_Execute.ExecuteOption with the option as the third word of args, accepts the plug-in's
-// connection, asks StartProcess once and ValuesProcess every half second while the run goes on,
-// prints every answer and finally the returned Response.
+// connection, asks StartProcess once and ValuesProcess every 10 ms while the run goes on, prints
+// each answer that differs from the one before, and finally the returned Response.
 using System;
 using System.IO;
 using System.Net;
@@ -65,7 +65,7 @@ public static class Program
                     writer.WriteLine(CLS_ServerZeroClient.Join("REQ", 0, CLS_ServerZeroClient.eRequestType.StartProcess));
                     for (int n = 1; client.Connected; n++)
                     {
-                        Thread.Sleep(500);
+                        Thread.Sleep(10);
                         writer.WriteLine(CLS_ServerZeroClient.Join("REQ", n, CLS_ServerZeroClient.eRequestType.ValuesProcess));
                     }
                 }
@@ -73,12 +73,12 @@ public static class Program
                 catch (ObjectDisposedException) { }
             }) { IsBackground = true }.Start();
 
-            string line;
+            string line, anterior = null;
             while ((line = reader.ReadLine()) != null)
             {
                 string[] f = CLS_ServerZeroClient.Split(line);
-                if (f[0] == "RESP" && f.Length >= 4)
-                    Console.WriteLine("Respuesta {0}: OK={1} {2}", f[1], f[2], f[3]);
+                if (f[0] == "RESP" && f.Length >= 4 && f[3] != anterior)
+                    Console.WriteLine("Respuesta {0}: OK={1} {2}", f[1], f[2], anterior = f[3]);
             }
             Console.WriteLine("Cliente desconectado: Id={0}", hello[1]);
         }
