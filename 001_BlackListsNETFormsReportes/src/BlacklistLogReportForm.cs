@@ -2,17 +2,14 @@ using System;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using LORVAVEX.MINETRA.WinForms;
-using LORVAVEX.MINETRA.Satelites.BlackListsNET.Core.BusinessLayer.Generic;
 using System.Data;
-using LORVAVEX.MINETRA.Satelites.BlackListsNET.Core.BusinessLayer.Process;
-using LORVAVEX.MINETRA.Satelites.BlackListsNET.Core.EntityObjects.Process;
+using LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process;
+using LORVAVEX.MINETRA.Satelites.ListasNegras.Core.EntityObjects.Process;
 using LORVAVEX.PROCNASA.Controls;
 using LORVAVEX.PROCNASA.BackgroundTask;
-using LORVAVEX.MINETRA.Satelites.BlackListsNET.Core.EntityObjects;
+using LORVAVEX.MINETRA.Satelites.ListasNegras.Core.EntityObjects;
 using System.Threading;
 using LORVAVEX.MINETRA.WinForms.Common.Classes;
-using LORVAVEX.PROCNASA.EntityObjects.Generic;
-using LORVAVEX.MINETRA.Satelites.BlackListsNET.Core.BusinessLayer.Minetra;
 
 namespace BlackListsNET.Forms.Reportes
 {
