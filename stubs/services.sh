@@ -54,15 +54,17 @@ SQL
         wait_for "SatSite" bash -c 'exec 3<>/dev/tcp/127.0.0.1/8089'
     fi
 
-    # Run folder, as tests/ListasNegras.Tests/TestEnvironment.cs prepares it. The settings file is not
-    # copied: GetSettingLN recreates it encrypted from the embedded default.
+    # Run folder, as tests/ListasNegras.Tests/TestEnvironment.cs prepares it. The plain settings file is
+    # encrypted in place by GetSettingLN on the first run.
     RUN="$SVC/run"
     rm -rf "$RUN"
     for d in Descargas Historial LogErrores CSV CSVTMP Publicacion Config; do mkdir -p "$RUN/$d"; done
     for f in DownloadExcel.xml XML_ART_69.xml XML_ART_69B.xml; do
         if [ -f "$BL/Resources/$f" ]; then cp "$BL/Resources/$f" "$RUN/Config/"; fi
     done
-    if [ -f "$BL/Resources/UpdateOrInsertLN.sql" ]; then cp "$BL/Resources/UpdateOrInsertLN.sql" "$RUN/Config/UpdateOrInsertLN_TMP.sql"; fi
+    cp "$BL/Resources/UpdateOrInsertLN.sql" "$RUN/Config/UpdateOrInsertLN_TMP.sql"
+    cp "$BL/Resources/UpdateOrInsertLN.sql" "$RUN/Config/UpdateOrInsertLN.sql"
+    cp "$BL/Resources/ConfigListasNegrasLORVAVEX.xml" "$RUN/"
     if [ -d "$BL/Files" ]; then find "$BL/Files" -maxdepth 1 -type f -exec cp {} "$RUN/Config/" \;; fi
     echo "services: MariaDB 127.0.0.1:3307$( [ -f "$SVC/satsite.pid" ] && echo ", SatSite 127.0.0.1:8089 (SMTP 2525)"), run folder $RUN"
 }

@@ -35,9 +35,9 @@ namespace ListasNegras.Tests
                 Directory.CreateDirectory(Path.Combine(dir, sub));
             string resources = Path.Combine(BusinessLayer, "Resources");
             foreach (string file in new[] { "DownloadExcel.xml", "XML_ART_69.xml", "XML_ART_69B.xml" })
-                if (File.Exists(Path.Combine(resources, file))) File.Copy(Path.Combine(resources, file), Path.Combine(dir, "Config", file));
-            if (File.Exists(Path.Combine(resources, "UpdateOrInsertLN.sql")))
-                File.Copy(Path.Combine(resources, "UpdateOrInsertLN.sql"), Path.Combine(dir, "Config", "UpdateOrInsertLN_TMP.sql"));
+                File.Copy(Path.Combine(resources, file), Path.Combine(dir, "Config", file));
+            foreach (string file in new[] { "UpdateOrInsertLN_TMP.sql", "UpdateOrInsertLN.sql" })
+                File.Copy(Path.Combine(resources, "UpdateOrInsertLN.sql"), Path.Combine(dir, "Config", file));
             foreach (string file in Directory.GetFiles(Path.Combine(BusinessLayer, "Files")))
                 File.Copy(file, Path.Combine(dir, "Config", Path.GetFileName(file)));
             string settings = File.ReadAllText(Path.Combine(resources, "ConfigListasNegrasLORVAVEX.xml"))

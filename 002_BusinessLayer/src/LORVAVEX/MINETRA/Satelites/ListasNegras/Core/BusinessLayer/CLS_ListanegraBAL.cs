@@ -1713,7 +1713,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                                         if (Article == "69")
                                             NameFieldAux = NameFieldAux + item2["FieldLORVAVEX"].ToString() + ",";
 
-                                        if (!(item2["FieldLORVAVEX"].ToString() == "Descargado" ||
+                                        if ((item2["FieldLORVAVEX"].ToString() == "Descargado" ||
                                             item2["FieldLORVAVEX"].ToString() == "Eliminado" ||
                                             item2["FieldLORVAVEX"].ToString() == "FechaEliminacion" ||
                                             item2["FieldLORVAVEX"].ToString() == "FHA_CAMBIO" ||
