@@ -13,29 +13,24 @@ namespace ListasNegras.Tests
     /// <summary>LNC (free disk space check) and the settings it loads. Needs `bash stubs/services.sh start`.</summary>
     public class CheckFreeSpaceTests
     {
-        private static long RenglonesBitacora()
-        {
-            return Convert.ToInt64(SqlHelper.ExecuteScalar("SELECT COUNT(*) FROM BitacoraLN", TestEnvironment.ConnectionString));
-        }
-
         [Fact]
         public void LNC_con_espacio_suficiente_responde_OK()
         {
             TestEnvironment.Prepare("lnc-ok");
-            long antes = RenglonesBitacora();
+            long antes = TestEnvironment.Contar("SELECT COUNT(*) FROM BitacoraLN");
 
             var respuesta = (CLS_ServerZeroClient.Response)new CLS_Execute().ExecuteOption("", "ServerZero ListasNegras LNC", "");
 
             Assert.True(respuesta.OK, respuesta.Description);
             Assert.Equal("OK", respuesta.Description);
-            Assert.True(RenglonesBitacora() > antes);
+            Assert.True(TestEnvironment.Contar("SELECT COUNT(*) FROM BitacoraLN") > antes);
         }
 
         [Fact]
         public void LNC_sin_espacio_suficiente_avisa_por_correo_y_responde_error()
         {
             TestEnvironment.Prepare("lnc-sin-espacio", s => s.Replace("<FreeSpace>1</FreeSpace>", "<FreeSpace>999999999</FreeSpace>"));
-            long antes = RenglonesBitacora();
+            long antes = TestEnvironment.Contar("SELECT COUNT(*) FROM BitacoraLN");
             using (var smtp = SimpleSmtpServer.Start(TestEnvironment.SmtpPort))
             {
                 var respuesta = (CLS_ServerZeroClient.Response)new CLS_Execute().ExecuteOption("", "ServerZero ListasNegras LNC", "");
@@ -48,7 +43,7 @@ namespace ListasNegras.Tests
                 Assert.Equal("admin@lorvavex.local", correo.ToAddresses[0].ToString());
                 Assert.Contains("Espacio insufuciente", correo.MessageParts[0].BodyData);
             }
-            Assert.True(RenglonesBitacora() > antes);
+            Assert.True(TestEnvironment.Contar("SELECT COUNT(*) FROM BitacoraLN") > antes);
         }
 
         [Fact]

@@ -28,11 +28,6 @@ namespace ListasNegras.Tests
             SqlHelper.ExecuteNonQuery(sql, TestEnvironment.ConnectionString);
         }
 
-        private static long Contar(string sql)
-        {
-            return Convert.ToInt64(SqlHelper.ExecuteScalar(sql, TestEnvironment.ConnectionString));
-        }
-
         private static CLS_ListanegraBAL Bal(string nombre)
         {
             TestEnvironment.Prepare(nombre);
@@ -71,11 +66,11 @@ namespace ListasNegras.Tests
                 Assert.Equal("OK", respuesta.Description);
                 var datos = new DataSet();
                 datos.ReadXml(new StringReader(respuesta.Data));
-                Assert.Equal(Contar("SELECT MAX(id) FROM ENC_BitacoraControl_LN").ToString(), datos.Tables[0].Rows[0]["Campo1"]);
+                Assert.Equal(TestEnvironment.Contar("SELECT MAX(id) FROM ENC_BitacoraControl_LN").ToString(), datos.Tables[0].Rows[0]["Campo1"]);
 
-                Assert.Equal(5, Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=0"));
-                Assert.Equal(3, Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=1 AND FechaEliminacion IS NOT NULL"));
-                Assert.Equal(4, Contar("SELECT COUNT(*) FROM LN69B WHERE Descargado=1"));
+                Assert.Equal(5, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=0"));
+                Assert.Equal(3, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=1 AND FechaEliminacion IS NOT NULL"));
+                Assert.Equal(4, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69B WHERE Descargado=1"));
 
                 Assert.Single(Directory.GetFiles(Path.Combine(dir, "Historial"), "LN-*.zip"));
                 string publicado = Assert.Single(Directory.GetFiles(Path.Combine(dir, "CSV")));
@@ -112,16 +107,16 @@ namespace ListasNegras.Tests
             Sql(string.Format(carga, "CNO0503154K2", "COMERCIALIZADORA DEL NORTE") + string.Format(carga, "TRA9811206P3", "TRANSPORTES RAPIDOS"));
 
             Assert.Equal("", dao.InsertOrUpdateLN("2026-12-01 10:00:00"));
-            Assert.Equal(2, Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=0"));
+            Assert.Equal(2, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=0"));
 
             // The next download: one name changed and the other contributor moved to the deleted list.
             Sql("truncate table fileFirmes;" + string.Format(carga, "CNO0503154K2", "COMERCIALIZADORA DEL NORTE SA")
                 + string.Format(carga.Replace("fileFirmes", "fileEliminados"), "TRA9811206P3", "TRANSPORTES RAPIDOS"));
             Assert.Equal("", dao.InsertOrUpdateLN("2026-12-02 10:00:00"));
 
-            Assert.Equal(2, Contar("SELECT COUNT(*) FROM LN69"));
-            Assert.Equal(1, Contar("SELECT COUNT(*) FROM LN69 WHERE RFC='CNO0503154K2' AND Nombre='COMERCIALIZADORA DEL NORTE SA' AND Eliminado=0"));
-            Assert.Equal(1, Contar("SELECT COUNT(*) FROM LN69 WHERE RFC='TRA9811206P3' AND Eliminado=1 AND FechaEliminacion='2026-12-02 10:00:00'"));
+            Assert.Equal(2, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69"));
+            Assert.Equal(1, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69 WHERE RFC='CNO0503154K2' AND Nombre='COMERCIALIZADORA DEL NORTE SA' AND Eliminado=0"));
+            Assert.Equal(1, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69 WHERE RFC='TRA9811206P3' AND Eliminado=1 AND FechaEliminacion='2026-12-02 10:00:00'"));
         }
 
         [Fact]
@@ -148,13 +143,13 @@ namespace ListasNegras.Tests
                 dao.AlterTableDinamic(bal.Art69, "LN69");
                 dao.InsertVersionLayout(version, "69");
 
-                Assert.Equal(1, Contar("SELECT COUNT(*) FROM Information_Schema.Columns WHERE TABLE_NAME = 'fileFirmes' AND COLUMN_NAME = 'Observaciones'"));
+                Assert.Equal(1, TestEnvironment.Contar("SELECT COUNT(*) FROM Information_Schema.Columns WHERE TABLE_NAME = 'fileFirmes' AND COLUMN_NAME = 'Observaciones'"));
                 Assert.Equal("2", dao.ValidateLastVersionLayoutBD("69"));
             }
             finally
             {
                 Sql("DELETE FROM LayoutVesionLN WHERE Article='69';");
-                if (Contar("SELECT COUNT(*) FROM Information_Schema.Columns WHERE TABLE_NAME = 'fileFirmes' AND COLUMN_NAME = 'Observaciones'") > 0)
+                if (TestEnvironment.Contar("SELECT COUNT(*) FROM Information_Schema.Columns WHERE TABLE_NAME = 'fileFirmes' AND COLUMN_NAME = 'Observaciones'") > 0)
                     Sql("ALTER TABLE fileFirmes DROP COLUMN Observaciones;");
             }
         }

@@ -28,6 +28,11 @@ namespace ListasNegras.Tests
 
         public static string BusinessLayer => Path.Combine(RepoRoot, "002_BusinessLayer");
 
+        public static long Contar(string sql)
+        {
+            return Convert.ToInt64(LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteScalar(sql, ConnectionString));
+        }
+
         public static string Prepare(string name, Func<string, string> editSettings = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "ln-tests", name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
