@@ -58,6 +58,8 @@ namespace ListasNegras.Tests
                 var pasos = respuestas.Result.Where(a => System.Text.RegularExpressions.Regex.IsMatch(a, @"^\d+(\.\d+)*: \S")).Distinct().ToList();
                 Assert.True(pasos.Count >= 2, string.Join(" / ", pasos));
                 Assert.Single(Directory.GetFiles(Path.Combine(dir, "Historial"), "LN-*.zip"));
+                Assert.Equal("1 de diciembre de 2026", TestEnvironment.FechaSATRegistrada("69"));
+                Assert.Equal("8 de diciembre de 2026", TestEnvironment.FechaSATRegistrada("69B"));
                 Assert.Single(Directory.GetFiles(Path.Combine(dir, "CSV"), "LN-*.zip"));
                 Assert.Contains("Importacion Satisfactoria", smtp.ReceivedEmail.Last().MessageParts[0].BodyData);
             }

@@ -237,15 +237,14 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 #region  FECHA DE PUBLICACION SAT
                 #region FECHA 69B
                 // Reads the publication dates before import, because SetTableArt69And69B can copy
-                // them into rows. The log labels for 69 and 69B are swapped relative to the values
-                // they record.
+                // them into rows.
                 FechaPublicacionSAT_69B = VerificarFechaActualizaionSAT(ConfigListaNegraInfo.URLCatalogo69B, "Listado69B");
-                ListaDAL.InsertBitacoraLN("Fechas de actualizacion de Documentos SAT", "69", "", "OK", this.FechaPublicacionSAT_69B);
+                ListaDAL.InsertBitacoraLN("Fechas de actualizacion de Documentos SAT", "69B", "", "OK", this.FechaPublicacionSAT_69B);
                 #endregion
 
                 #region FECHA 69
                 FechaPublicacionSAT_69 = VerificarFechaActualizaionSAT(ConfigListaNegraInfo.URLCatalogo69, "Listado69");
-                ListaDAL.InsertBitacoraLN("Fechas de actualizacion de Documentos SAT", "69B", "", "OK", this.FechaPublicacionSAT_69);
+                ListaDAL.InsertBitacoraLN("Fechas de actualizacion de Documentos SAT", "69", "", "OK", this.FechaPublicacionSAT_69);
                 #endregion
 
                 #endregion
@@ -1309,10 +1308,8 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                                                                             dr[dc.ColumnName] = DBNull.Value;
                                                                         }
                                                                         // Any other non-empty default is written literally,
-                                                                        // after the named defaults above. "null" is not in
-                                                                        // the exclusion list, so a "null" default ends up as
-                                                                        // the text "null" rather than DBNull.
-                                                                        if (drFieldc[0]["ValorDefault"].ToString() != "" && drFieldc[0]["ValorDefault"].ToString() != "FechaPublicacionDOC_69B" && drFieldc[0]["ValorDefault"].ToString() != "FechaPublicacionSAT_69B" && drFieldc[0]["ValorDefault"].ToString() != "FechaPublicacionSAT_69" && drFieldc[0]["ValorDefault"].ToString() != "ValorOriginal" && drFieldc[0]["ValorDefault"].ToString() != "FechaCorregida")
+                                                                        // after the named defaults above.
+                                                                        if (drFieldc[0]["ValorDefault"].ToString() != "" && drFieldc[0]["ValorDefault"].ToString() != "null" && drFieldc[0]["ValorDefault"].ToString() != "FechaPublicacionDOC_69B" && drFieldc[0]["ValorDefault"].ToString() != "FechaPublicacionSAT_69B" && drFieldc[0]["ValorDefault"].ToString() != "FechaPublicacionSAT_69" && drFieldc[0]["ValorDefault"].ToString() != "ValorOriginal" && drFieldc[0]["ValorDefault"].ToString() != "FechaCorregida")
                                                                         {
                                                                             if (drFieldc[0]["TamañoLORVAVEX"].ToString().ToUpper() != "MAX")
                                                                             {

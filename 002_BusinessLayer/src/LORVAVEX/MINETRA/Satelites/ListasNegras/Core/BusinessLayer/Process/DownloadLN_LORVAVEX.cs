@@ -773,13 +773,10 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 NumeroProceso++;
                 ProcesoActual = "Obteniendo Fecha de actualizacion sat de las listas negras desde la pagina."; IDProcesoActual = string.Format("7.{0}", NumeroProceso);
                 ListasBAL.FechaPublicacionSAT_69B = ListasBAL.VerificarFechaActualizaionSAT(ListasBAL.ConfigListaNegraInfo.URLCatalogo69B, "Listado69B");
-                // The local FechaPublicacionSAT_69B and FechaPublicacionSAT_69 parameters are
-                // logged here, while the fetched dates are stored on ListasBAL. The 69 and 69B
-                // labels on these two log entries are also swapped compared with the values they
-                // carry.
-                ListaDAL.InsertBitacoraLN("Fechas de actualizacion de Documentos SAT", "69", "", "OK", FechaPublicacionSAT_69B);
+                // The fetched dates are stored on ListasBAL and logged from there.
+                ListaDAL.InsertBitacoraLN("Fechas de actualizacion de Documentos SAT", "69B", "", "OK", ListasBAL.FechaPublicacionSAT_69B);
                 ListasBAL.FechaPublicacionSAT_69 = ListasBAL.VerificarFechaActualizaionSAT(ListasBAL.ConfigListaNegraInfo.URLCatalogo69, "Listado69");
-                ListaDAL.InsertBitacoraLN("Fechas de actualizacion de Documentos SAT", "69B", "", "OK", FechaPublicacionSAT_69);
+                ListaDAL.InsertBitacoraLN("Fechas de actualizacion de Documentos SAT", "69", "", "OK", ListasBAL.FechaPublicacionSAT_69);
 
                 //Comprimir la carpeta descargada
                 NumeroProceso++;
