@@ -5,7 +5,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Xml;
@@ -30,13 +32,13 @@ namespace LORVAVEX.SatSite
                 XmlNode operacion = peticion.GetElementsByTagName("Body", SoapNs)[0].SelectSingleNode("*");
                 string tabla = operacion.LocalName == "ValidateListArticle69B_V2" ? "LN69B" : "LN69";
 
-                List<string> rfcs = new List<string>();
+                List<SqlParameter> rfcs = new List<SqlParameter>();
                 foreach (XmlNode rfc in ((XmlElement)operacion).GetElementsByTagName("RFC"))
                 {
-                    rfcs.Add("'" + rfc.InnerText.Replace("'", "''") + "'");
+                    rfcs.Add(new SqlParameter("@RFC" + rfcs.Count, rfc.InnerText));
                 }
                 DataTable dt = SqlHelper.ExecuteDatatable("SELECT RFC, Tipo FROM " + tabla +
-                    " WHERE coalesce(Eliminado,0)=0 AND RFC IN (" + string.Join(",", rfcs) + ")", connectionString);
+                    " WHERE coalesce(Eliminado,0)=0 AND RFC IN (" + string.Join(",", rfcs.Select(p => p.ParameterName)) + ")", connectionString, rfcs.ToArray());
                 dt.TableName = tabla;
 
                 using (XmlWriter w = XmlWriter.Create(respuesta, settings))

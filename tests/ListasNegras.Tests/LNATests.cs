@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -23,9 +24,15 @@ namespace ListasNegras.Tests
             return Path.Combine(TestEnvironment.RepoRoot, "stubs", "SatSite", "www", "sat", "csv", archivo);
         }
 
-        private static void Sql(string sql)
+        private static void Sql(string sql, params SqlParameter[] parametros)
         {
-            SqlHelper.ExecuteNonQuery(sql, TestEnvironment.ConnectionString);
+            SqlHelper.ExecuteNonQuery(sql, TestEnvironment.ConnectionString, parametros);
+        }
+
+        private static void Cargar(string tabla, string rfc, string nombre)
+        {
+            Sql("INSERT INTO " + tabla + " (FHA_ALTA, Tipo, RFC, Nombre, Descargado, Eliminado, Warning) VALUES (getdate(), 'FIRMES', @RFC, @Nombre, 0, 0, 0);",
+                new SqlParameter("@RFC", rfc), new SqlParameter("@Nombre", nombre));
         }
 
         private static CLS_ListanegraBAL Bal(string nombre)
@@ -71,6 +78,8 @@ namespace ListasNegras.Tests
                 Assert.Equal(5, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=0"));
                 Assert.Equal(3, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=1 AND FechaEliminacion IS NOT NULL"));
                 Assert.Equal(4, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69B WHERE Descargado=1"));
+                Assert.Equal("1 de diciembre de 2026", TestEnvironment.FechaSATRegistrada("69"));
+                Assert.Equal("8 de diciembre de 2026", TestEnvironment.FechaSATRegistrada("69B"));
 
                 Assert.Single(Directory.GetFiles(Path.Combine(dir, "Historial"), "LN-*.zip"));
                 string publicado = Assert.Single(Directory.GetFiles(Path.Combine(dir, "CSV")));
@@ -103,15 +112,16 @@ namespace ListasNegras.Tests
             bal.OverwriteUpdateOrInsertLN(bal.Art69B, "69B");
             File.WriteAllText(bal.ConfigListaNegraInfo.DirscriptsUPDATE, bal.CadenaScripsUpdateLN);
             Sql("truncate table LN69; truncate table LN69B; truncate table fileFirmes; truncate table fileEliminados; truncate table fileListado69B;");
-            const string carga = "INSERT INTO fileFirmes (FHA_ALTA, Tipo, RFC, Nombre, Descargado, Eliminado, Warning) VALUES (getdate(), 'FIRMES', '{0}', '{1}', 0, 0, 0);";
-            Sql(string.Format(carga, "CNO0503154K2", "COMERCIALIZADORA DEL NORTE") + string.Format(carga, "TRA9811206P3", "TRANSPORTES RAPIDOS"));
+            Cargar("fileFirmes", "CNO0503154K2", "COMERCIALIZADORA DEL NORTE");
+            Cargar("fileFirmes", "TRA9811206P3", "TRANSPORTES RAPIDOS");
 
             Assert.Equal("", dao.InsertOrUpdateLN("2026-12-01 10:00:00"));
             Assert.Equal(2, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69 WHERE Descargado=1 AND Eliminado=0"));
 
             // The next download: one name changed and the other contributor moved to the deleted list.
-            Sql("truncate table fileFirmes;" + string.Format(carga, "CNO0503154K2", "COMERCIALIZADORA DEL NORTE SA")
-                + string.Format(carga.Replace("fileFirmes", "fileEliminados"), "TRA9811206P3", "TRANSPORTES RAPIDOS"));
+            Sql("truncate table fileFirmes;");
+            Cargar("fileFirmes", "CNO0503154K2", "COMERCIALIZADORA DEL NORTE SA");
+            Cargar("fileEliminados", "TRA9811206P3", "TRANSPORTES RAPIDOS");
             Assert.Equal("", dao.InsertOrUpdateLN("2026-12-02 10:00:00"));
 
             Assert.Equal(2, TestEnvironment.Contar("SELECT COUNT(*) FROM LN69"));
@@ -175,6 +185,7 @@ namespace ListasNegras.Tests
         {
             var bal = Bal("importacion");
             bal.Art69.Tables["Field"].Select("FieldLORVAVEX='Nombre'")[0]["TamañoLORVAVEX"] = "20";
+            bal.Art69.Tables["Field"].Select("FieldLORVAVEX='FHA_CAMBIO_SAT'")[0]["ValorDefault"] = "null";
             DataTable archivo = CLS_Excel.GetCSVFile69New(CsvSat("Firmes.csv"), bal.Art69, "Firmes", "69");
 
             DataTable carga = bal.SetTableArt69And69B(archivo, "Firmes", bal.Art69, "69", "fileFirmes");
@@ -187,6 +198,7 @@ namespace ListasNegras.Tests
             DataRow valido = carga.Select("RFC='CNO0503154K2'").Single();
             Assert.False(Convert.ToBoolean(valido["Warning"]));
             Assert.Equal("COMERCIALIZADORA DEL", valido["Nombre"]);
+            Assert.Equal(DBNull.Value, valido["FHA_CAMBIO_SAT"]);
             string log = Directory.GetFiles(bal.ConfigListaNegraInfo.LogErrores, "*Logws_Art69_Firmes*", SearchOption.AllDirectories).Single();
             Assert.Contains("Se excedio el tamaño del campo: Nombre de 20", File.ReadAllText(log));
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using LORVAVEX.PROCNASA.DataAccess;
@@ -13,9 +14,9 @@ namespace ListasNegras.Tests
         private readonly CLS_ListanegraDAO dao = new CLS_ListanegraDAO { ConnectionString = TestEnvironment.ConnectionString };
         private readonly string sufijo = Guid.NewGuid().ToString("N").Substring(0, 6);
 
-        private static DataTable Consulta(string sql)
+        private static DataTable Consulta(string sql, params SqlParameter[] parametros)
         {
-            return SqlHelper.ExecuteDatatable(sql, TestEnvironment.ConnectionString);
+            return SqlHelper.ExecuteDatatable(sql, TestEnvironment.ConnectionString, parametros);
         }
 
         private static string[] Columnas(string tabla)
@@ -39,7 +40,7 @@ namespace ListasNegras.Tests
             dao.InsertVersionLayout("2.1", articulo);
 
             Assert.Equal("2.1", dao.ValidateLastVersionLayoutBD(articulo));
-            Assert.Single(Consulta("SELECT num_doc FROM LayoutVesionLN WHERE Article='" + articulo + "'").Rows);
+            Assert.Single(Consulta("SELECT num_doc FROM LayoutVesionLN WHERE Article=@Articulo", new SqlParameter("@Articulo", articulo)).Rows);
         }
 
         [Fact]
@@ -66,7 +67,7 @@ namespace ListasNegras.Tests
                 dao.AlterTableDinamic(layout(Campo("RFC", "TEXTO", "13") + Campo("FechaPrueba", "FECHA", "") + Campo("Activo", "BIT", "")), tabla);
 
                 Assert.Equal(new[] { "CVE_ENC", "FHA_ALTA", "Usuario", "RFC", "Monto", "FechaPrueba", "Activo" }, Columnas(tabla));
-                Assert.Single(Consulta("SELECT * FROM BitacoraLN WHERE Accion='Crear tabla " + tabla + "' AND Estatus='OK'").Rows);
+                Assert.Single(Consulta("SELECT * FROM BitacoraLN WHERE Accion=@Accion AND Estatus='OK'", new SqlParameter("@Accion", "Crear tabla " + tabla)).Rows);
             }
             finally
             {
@@ -89,7 +90,7 @@ namespace ListasNegras.Tests
                 dao.AlterTableDinamicLN("LN69");
 
                 Assert.Equal(nuevos, Columnas("LN69").Skip(Columnas("LN69").Length - 3));
-                Assert.Single(Consulta("SELECT * FROM BitacoraLN WHERE Accion='Crear nuevos campos 69' AND Mensaje='Campos nuevos creados " + string.Join(",", nuevos) + "'").Rows);
+                Assert.Single(Consulta("SELECT * FROM BitacoraLN WHERE Accion='Crear nuevos campos 69' AND Mensaje=@Mensaje", new SqlParameter("@Mensaje", "Campos nuevos creados " + string.Join(",", nuevos))).Rows);
             }
             finally
             {
@@ -128,20 +129,20 @@ namespace ListasNegras.Tests
         public void InsertSummaryArticles_registra_el_resumen_por_articulo_y_tipo()
         {
             string tipo = "Prueba" + sufijo;
-            SqlHelper.ExecuteNonQuery("INSERT INTO LN69 ([FHA_ALTA], [Tipo], [RFC], [Descargado], [Eliminado]) VALUES (getdate(), '" + tipo + "', 'AAA010101AAA', 1, 0);"
-                + "INSERT INTO LN69 ([FHA_ALTA], [Tipo], [RFC], [Descargado], [Eliminado]) VALUES (getdate(), '" + tipo + "', 'BBB020202BBB', 1, 1);", TestEnvironment.ConnectionString);
+            SqlHelper.ExecuteNonQuery("INSERT INTO LN69 ([FHA_ALTA], [Tipo], [RFC], [Descargado], [Eliminado]) VALUES (getdate(), @Tipo, 'AAA010101AAA', 1, 0);"
+                + "INSERT INTO LN69 ([FHA_ALTA], [Tipo], [RFC], [Descargado], [Eliminado]) VALUES (getdate(), @Tipo, 'BBB020202BBB', 1, 1);", TestEnvironment.ConnectionString, new SqlParameter("@Tipo", tipo));
             try
             {
                 int id = dao.InsertSummaryArticles("2024-05-01 9:00:00.000", "", "01/05/2024", "", "02/05/2024", "03/05/2024");
 
-                DataTable enc = Consulta("SELECT FHA_Inicio, FHA_CAMBIO_SAT_69, FHA_CAMBIO_DOC_69B FROM ENC_BitacoraControl_LN WHERE id=" + id);
+                DataTable enc = Consulta("SELECT FHA_Inicio, FHA_CAMBIO_SAT_69, FHA_CAMBIO_DOC_69B FROM ENC_BitacoraControl_LN WHERE id=@Id", new SqlParameter("@Id", id));
                 Assert.Equal(new object[] { "2024-05-01 9:00:00.000", "01/05/2024", "03/05/2024" }, enc.Rows[0].ItemArray);
-                DataTable det = Consulta("SELECT ArticuloWS, Tot_DescargadoWS, Tot_EliminadosWS, GranTotalWS FROM DET_BitacoraControl_LN WHERE IdDet=" + id + " AND TipoWS='" + tipo + "'");
+                DataTable det = Consulta("SELECT ArticuloWS, Tot_DescargadoWS, Tot_EliminadosWS, GranTotalWS FROM DET_BitacoraControl_LN WHERE IdDet=@Id AND TipoWS=@Tipo", new SqlParameter("@Id", id), new SqlParameter("@Tipo", tipo));
                 Assert.Equal(new object[] { "69", 1, 1, 2 }, det.Rows[0].ItemArray);
             }
             finally
             {
-                SqlHelper.ExecuteNonQuery("DELETE FROM LN69 WHERE Tipo='" + tipo + "'", TestEnvironment.ConnectionString);
+                SqlHelper.ExecuteNonQuery("DELETE FROM LN69 WHERE Tipo=@Tipo", TestEnvironment.ConnectionString, new SqlParameter("@Tipo", tipo));
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
 using Xunit;
 
@@ -28,9 +29,16 @@ namespace ListasNegras.Tests
 
         public static string BusinessLayer => Path.Combine(RepoRoot, "002_BusinessLayer");
 
-        public static long Contar(string sql)
+        public static long Contar(string sql, params SqlParameter[] parametros)
         {
-            return Convert.ToInt64(LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteScalar(sql, ConnectionString));
+            return Convert.ToInt64(LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteScalar(sql, ConnectionString, parametros));
+        }
+
+        /// <summary>The SAT page date that the last run logged for the article.</summary>
+        public static string FechaSATRegistrada(string articulo)
+        {
+            return Convert.ToString(LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteScalar("SELECT TOP 1 Mensaje FROM BitacoraLN WHERE Accion='Fechas de actualizacion de Documentos SAT' AND Articulo=@Articulo ORDER BY CVE_ENC DESC",
+                ConnectionString, new SqlParameter("@Articulo", articulo)));
         }
 
         public static string Prepare(string name, Func<string, string> editSettings = null)

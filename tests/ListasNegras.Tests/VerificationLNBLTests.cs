@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Threading;
 using LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process;
@@ -24,7 +25,9 @@ namespace ListasNegras.Tests
 
         private static DataTable Empresas(params int[] ids)
         {
-            return SqlHelper.ExecuteDatatable("SELECT IdEmpresa, Division, Empresa FROM EmpresasMinetraCorp WHERE IdEmpresa IN (" + string.Join(",", ids) + ") ORDER BY IdEmpresa;", TestEnvironment.ConnectionString);
+            SqlParameter[] parametros = ids.Select((id, i) => new SqlParameter("@Id" + i, id)).ToArray();
+            return SqlHelper.ExecuteDatatable("SELECT IdEmpresa, Division, Empresa FROM EmpresasMinetraCorp WHERE IdEmpresa IN (" + string.Join(",", parametros.Select(p => p.ParameterName)) + ") ORDER BY IdEmpresa;",
+                TestEnvironment.ConnectionString, parametros);
         }
 
         // Runs the report as the form does (worker thread, events through OnCallback) until HIDELOADING

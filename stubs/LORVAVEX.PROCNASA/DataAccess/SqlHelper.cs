@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Text.RegularExpressions;
 using MySqlConnector;
@@ -98,16 +99,17 @@ namespace LORVAVEX.PROCNASA.DataAccess
         #region Ejecucion
 
         /// <summary>Runs the script and returns the table of its last result set.</summary>
-        public static DataTable ExecuteDatatable(string sql, string connectionString)
+        public static DataTable ExecuteDatatable(string sql, string connectionString, params SqlParameter[] parametros)
         {
-            return ExecuteDatatable(sql, connectionString, 30);
+            return ExecuteDatatable(sql, connectionString, 30, parametros);
         }
 
-        public static DataTable ExecuteDatatable(string sql, string connectionString, int timeout)
+        public static DataTable ExecuteDatatable(string sql, string connectionString, int timeout, params SqlParameter[] parametros)
         {
             using (var cn = new MySqlConnection(connectionString))
-            using (var cmd = new MySqlCommand(ToMariaDB(sql), cn) { CommandTimeout = timeout })
+            using (var cmd = Comando(sql, cn, parametros))
             {
+                cmd.CommandTimeout = timeout;
                 var ds = new DataSet();
                 new MySqlDataAdapter(cmd).Fill(ds);
                 if (ds.Tables.Count == 0) return new DataTable();
@@ -117,24 +119,33 @@ namespace LORVAVEX.PROCNASA.DataAccess
             }
         }
 
-        public static int ExecuteNonQuery(string sql, string connectionString)
+        public static int ExecuteNonQuery(string sql, string connectionString, params SqlParameter[] parametros)
         {
             using (var cn = new MySqlConnection(connectionString))
-            using (var cmd = new MySqlCommand(ToMariaDB(sql), cn))
+            using (var cmd = Comando(sql, cn, parametros))
             {
                 cn.Open();
                 return cmd.ExecuteNonQuery();
             }
         }
 
-        public static object ExecuteScalar(string sql, string connectionString)
+        public static object ExecuteScalar(string sql, string connectionString, params SqlParameter[] parametros)
         {
             using (var cn = new MySqlConnection(connectionString))
-            using (var cmd = new MySqlCommand(ToMariaDB(sql), cn))
+            using (var cmd = Comando(sql, cn, parametros))
             {
                 cn.Open();
                 return cmd.ExecuteScalar();
             }
+        }
+
+        /// <summary>The rewritten script with the SQL Server parameters handed to MySqlConnector by name and value.</summary>
+        private static MySqlCommand Comando(string sql, MySqlConnection cn, SqlParameter[] parametros)
+        {
+            var cmd = new MySqlCommand(ToMariaDB(sql), cn);
+            foreach (SqlParameter p in parametros)
+                cmd.Parameters.AddWithValue(p.ParameterName, p.Value ?? DBNull.Value);
+            return cmd;
         }
 
         #endregion

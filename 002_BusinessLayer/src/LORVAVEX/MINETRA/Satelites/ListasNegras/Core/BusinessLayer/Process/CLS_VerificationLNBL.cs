@@ -3,6 +3,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
     using System;
     using System.Collections.Generic;
     using System.Data;
+    using System.Data.SqlClient;
     using System.Threading;
     using LORVAVEX.MINETRA.Satelites.ListasNegras.Core.EntityObjects;
     using LORVAVEX.MINETRA.Satelites.ListasNegras.Core.EntityObjects.Process;
@@ -162,13 +163,13 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 {
                     // The log has no company names: each company's rows are tagged with the
                     // Division and Empresa of the selection, the grid's grouping columns.
-                    DataTable dtBitacora = SqlHelper.ExecuteDatatable(string.Format(
+                    DataTable dtBitacora = SqlHelper.ExecuteDatatable(
                         "SELECT Usuario, Accion, Articulo, Message, FechaVerificacion, TotalVericacion, CantidadEncontrados, " +
                         "CantidadRFCProveedores, TotalComprobantesProveedores_GDA, MontoTotalProveedores_GDA, TotalComprobantesProveedores_AUD, MontoTotalProveedores_AUD, " +
                         "CantidadRFCClientes, TotalComprobantesClientes_GDA, MontoTotalClientes_GDA, TotalComprobantesClientes_AUD, MontoTotalClientes_AUD, " +
                         "TotalComprobantes_GDA, MontoTotalComprobantes_GDA, TotalComprobantes_AUD, MontoTotalComprobantes_AUD " +
-                        "FROM BitacoraVerificacionLN WHERE IdEmpresa = {0} AND Articulo = '{1}' ORDER BY FechaVerificacion;",
-                        empresa["IdEmpresa"], articulo), listasBAL.ConnectionString);
+                        "FROM BitacoraVerificacionLN WHERE IdEmpresa = @IdEmpresa AND Articulo = @Articulo ORDER BY FechaVerificacion;",
+                        listasBAL.ConnectionString, new SqlParameter("@IdEmpresa", empresa["IdEmpresa"]), new SqlParameter("@Articulo", articulo));
                     dtBitacora.Columns.Add("Division", typeof(string));
                     dtBitacora.Columns.Add("Empresa", typeof(string));
                     foreach (DataRow row in dtBitacora.Rows)
