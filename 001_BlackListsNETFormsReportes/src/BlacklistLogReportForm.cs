@@ -79,6 +79,7 @@ namespace BlackListsNET.Forms.Reportes
             {
                 MessageBox.Show("Proceso Cancelado", "Generar", MessageBoxButtons.OK);
             }
+            winhbc.Dispose();
         }
         #endregion
         private void BlacklistLogReportForm_Load(object sender, EventArgs e)

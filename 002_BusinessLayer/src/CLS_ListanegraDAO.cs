@@ -99,8 +99,9 @@ public class CLS_ListanegraDAO
                     Exluir += "'" + SqlText(_DR["FieldLORVAVEX"].ToString()) + "',";
                 }
             }
-            Exluir = Exluir.Substring(0, Exluir.Length - 1);
-            SQL = @"SELECT count(*) FROM Information_Schema.Columns WHERE TABLE_NAME = '" + SqlText(BookNameP) + "' and COLUMN_NAME not in ('CVE_ENC','FHA_ALTA','Usuario'," + Exluir + ")";
+            if (!string.IsNullOrEmpty(Exluir))
+                Exluir = "," + Exluir.Substring(0, Exluir.Length - 1);
+            SQL = @"SELECT count(*) FROM Information_Schema.Columns WHERE TABLE_NAME = '" + SqlText(BookNameP) + "' and COLUMN_NAME not in ('CVE_ENC','FHA_ALTA','Usuario'" + Exluir + ")";
             object oDATA = SqlHelper.ExecuteScalar(SQL, Constring);
             return Convert.ToInt32(oDATA);
         }
@@ -181,7 +182,7 @@ public class CLS_ListanegraDAO
 
                     //Columnas actuales de la BD
                     if (IsNewTable)
-                        dt = SqlHelper.ExecuteDatatable("select top(0) * from " + Article, Constring);
+                        dt = SqlHelper.ExecuteDatatable("select top(0) * from " + TableName, Constring);
                     else
                         dt = SqlHelper.ExecuteDatatable("select top(0) * from " + TableName, Constring);
 
@@ -211,11 +212,11 @@ public class CLS_ListanegraDAO
                                     if (IsNewTable)
                                     {
                                         if (_DR["TipoLORVAVEX"].ToString() == "TEXTO")
-                                            st.AppendLine("ALTER TABLE " + Article + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " NVARCHAR(" + SqlSize(_DR["TamañoLORVAVEX"].ToString()) + ") NULL;");
+                                            st.AppendLine("ALTER TABLE " + TableName + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " NVARCHAR(" + SqlSize(_DR["TamañoLORVAVEX"].ToString()) + ") NULL;");
                                         if (_DR["TipoLORVAVEX"].ToString() == "FECHA")
-                                            st.AppendLine("ALTER TABLE " + Article + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " DATETIME NULL;");
+                                            st.AppendLine("ALTER TABLE " + TableName + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " DATETIME NULL;");
                                         if (_DR["TipoLORVAVEX"].ToString() == "BIT")
-                                            st.AppendLine("ALTER TABLE " + Article + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " BIT NULL;");
+                                            st.AppendLine("ALTER TABLE " + TableName + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " BIT NULL;");
                                         ListFieldTest += _DR["FieldLORVAVEX"].ToString() + ",";
                                     }
                                     else
@@ -336,9 +337,9 @@ public class CLS_ListanegraDAO
             DataTable dt = SqlHelper.ExecuteDatatable(QuerySQl, ConnectionString);
             return dt;
         }
-        catch
+        catch (Exception ex)
         {
-            return null;
+            throw new Exception("FullTableLN: " + ex.Message);
         }
     }
 

@@ -44,6 +44,12 @@ namespace ListasNegras.Tests
                 Assert.Contains("Espacio insufuciente", correo.MessageParts[0].BodyData);
             }
             Assert.True(TestEnvironment.Contar("SELECT COUNT(*) FROM BitacoraLN") > antes);
+
+            // With no mail server the answer still carries both errors.
+            var sinCorreo = (CLS_ServerZeroClient.Response)new CLS_Execute().ExecuteOption("", "ServerZero ListasNegras LNC", "");
+            Assert.False(sinCorreo.OK);
+            Assert.Contains("Espacio insufuciente", sinCorreo.Description);
+            Assert.Contains("EmailResultCheckFreeSpace:", sinCorreo.Description);
         }
 
         [Fact]

@@ -61,17 +61,21 @@ namespace ListasNegras.Tests
                     + "</Tabla></Configuracion><Fields>" + campos + "</Fields></Catalogo></Layout>"));
                 return ds;
             };
+            string[] columnasLN69 = Columnas("LN69");
             try
             {
-                dao.AlterTableDinamic(layout(Campo("RFC", "TEXTO", "13") + Campo("Monto", "TEXTO", "MAX")), tabla);
-                dao.AlterTableDinamic(layout(Campo("RFC", "TEXTO", "13") + Campo("FechaPrueba", "FECHA", "") + Campo("Activo", "BIT", "")), tabla);
+                dao.AlterTableDinamic(layout(Campo("RFC", "TEXTO", "13") + Campo("MontoPrueba", "TEXTO", "MAX")), "LN69");
+                dao.AlterTableDinamic(layout(Campo("RFC", "TEXTO", "13") + Campo("FechaPrueba", "FECHA", "") + Campo("Activo", "BIT", "")), "LN69");
 
-                Assert.Equal(new[] { "CVE_ENC", "FHA_ALTA", "Usuario", "RFC", "Monto", "FechaPrueba", "Activo" }, Columnas(tabla));
+                Assert.Equal(new[] { "CVE_ENC", "FHA_ALTA", "Usuario", "RFC", "MontoPrueba", "FechaPrueba", "Activo" }, Columnas(tabla));
+                Assert.Equal(columnasLN69, Columnas("LN69"));
                 Assert.Single(Consulta("SELECT * FROM BitacoraLN WHERE Accion=@Accion AND Estatus='OK'", new SqlParameter("@Accion", "Crear tabla " + tabla)).Rows);
+                // With no excluded field every catalog column counts.
+                Assert.Equal(4, dao.TotalColumnasBD(tabla, layout(Campo("RFC", "TEXTO", "13")), "Prueba"));
             }
             finally
             {
-                SqlHelper.ExecuteNonQuery("DROP TABLE IF EXISTS " + tabla, TestEnvironment.ConnectionString);
+                SqlHelper.ExecuteNonQuery("DROP TABLE IF EXISTS " + tabla + "; ALTER TABLE LN69 DROP COLUMN IF EXISTS MontoPrueba", TestEnvironment.ConnectionString);
             }
         }
 

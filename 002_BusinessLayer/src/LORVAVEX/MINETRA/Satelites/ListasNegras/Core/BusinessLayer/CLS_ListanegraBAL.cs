@@ -485,7 +485,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     // Picks one random loaded row per file for the web-service spot check in the
                     // email. Files with no rows add no test.
                     Random ran = new Random();
-                    int index = ran.Next(0, dt_file.Rows.Count - 1);
+                    int index = ran.Next(0, dt_file.Rows.Count);
                     string Estatus = dt_file.Rows[index]["Tipo"].ToString();
 
                     DataRow drToPrueba = Dt_Pruebas.NewRow();
@@ -831,25 +831,27 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 create.WriteLine(downloadString);
             }
 
-            StreamReader getFecha = new StreamReader(filePathCV);
-            bool flag;
-            string line;
-            flag = false;
-            // Keeps reading until the marker is found. If the page lacks it, ReadLine returns null
-            // at the end and Contains throws, so the run fails here.
-            while (!flag)
+            using (StreamReader getFecha = new StreamReader(filePathCV))
             {
-                line = getFecha.ReadLine();
-                if (line.Contains("<td class=\"auto-style2\" ") && line.Contains("Información actualizada"))
+                bool flag;
+                string line;
+                flag = false;
+                // Keeps reading until the marker is found. If the page lacks it, ReadLine returns null
+                // at the end and Contains throws, so the run fails here; the reader is closed either way.
+                while (!flag)
                 {
-                    flag = true;
-                    string[] data = line.Split(new[] { '>' }, StringSplitOptions.RemoveEmptyEntries);
-                    // Example: '<td class="auto-style2" >Información actualizada al 12 de junio de
-                    // 2019.</td>' gives "12 de junio de 2019".
-                    Fecha = data[1].ToString().Replace("Información actualizada al ", "").Replace(".", "").Replace("</td", "");
+                    line = getFecha.ReadLine();
+                    if (line.Contains("<td class=\"auto-style2\" ") && line.Contains("Información actualizada"))
+                    {
+                        flag = true;
+                        string[] data = line.Split(new[] { '>' }, StringSplitOptions.RemoveEmptyEntries);
+                        // Example: '<td class="auto-style2" >Información actualizada al 12 de junio de
+                        // 2019.</td>' gives "12 de junio de 2019".
+                        Fecha = data[1].ToString().Replace("Información actualizada al ", "").Replace(".", "").Replace("</td", "");
+                    }
                 }
+                getFecha.Close();
             }
-            getFecha.Close();
             if (File.Exists(filePathCV))
             {
                 File.Delete(filePathCV);
@@ -902,6 +904,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     }
                 }
             }
+            reader.Close();
             // Total de columnas que cuenta la tabla
             totalColueBD = ListaDAL.TotalColumnasBD(BookNameP, ds, Catalogo);
             // A positive difference means the document has more columns than the table. Example:
@@ -2119,9 +2122,9 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 NameFieldInLN = NameFieldAux.Substring(0, NameFieldAux.Length - 1);
                 return NameFieldInLN;
             }
-            catch
+            catch (Exception ex)
             {
-                return NameFieldInLN;
+                throw new Exception("FieldsLN69AndLN69B: " + ex.Message);
             }
         }
         #endregion

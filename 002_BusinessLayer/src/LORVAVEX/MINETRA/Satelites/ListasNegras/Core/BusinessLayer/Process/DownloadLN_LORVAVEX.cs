@@ -521,9 +521,8 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 HasError = true;
                 ProcesoActual = "Enviar resultados descarga."; IDProcesoActual = "2";
                 EmailResultCheckFreeSpace(ref result, ref listasBAL, string.Concat(ErrorList));
-                // If the error mail itself fails, the new exception leaves the catch. The finally
-                // block still runs StopByError before it propagates.
-                if (!result) { throw new Exception(); }              
+                // If the error mail itself fails, EmailResultCheckFreeSpace adds that error too and
+                // the finally block reports both through StopByError.
             }
             finally
             {
@@ -956,10 +955,9 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
             try
             {
                 ListasBAL.EnviarResultadosDescargas(Msg, ListArchivos, cadenaExcelNoEncontrados, Errores, HasError);
-                // The detail text is written only when Msg is not empty, and it then holds Errores
-                // rather than Msg. On success this method never sets result to true and leaves its
-                // existing value unchanged.
-                ListaDAL.InsertBitacoraLN("Envio de correo a administrador", "", "", HasError ? "ERROR" : "OK", string.IsNullOrEmpty(Msg) ? "" : Errores);
+                // The detail text is written only when Msg is not empty. On success this method
+                // never sets result to true and leaves its existing value unchanged.
+                ListaDAL.InsertBitacoraLN("Envio de correo a administrador", "", "", HasError ? "ERROR" : "OK", string.IsNullOrEmpty(Msg) ? "" : Msg);
             }
             catch (Exception ex)
             {
