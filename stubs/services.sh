@@ -11,7 +11,7 @@ SOCK="$SVC/mysql.sock"
 CS="Server=127.0.0.1;Port=3307;Database=ListasNegras;Uid=lorvavex;Pwd=lorvavex;AllowUserVariables=True;AllowLoadLocalInfile=True"
 LOADER="$ROOT/stubs/SqlClient/LoadSchema/bin/Debug/net48/LoadSchema.exe"
 SATSITE="$ROOT/stubs/SatSite/bin/Debug/net48/SatSite.exe"
-BL="$ROOT/002_BusinessLayer"
+BL="$ROOT/ListasNegras"
 
 running() { [ -f "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null; }
 

@@ -27,7 +27,7 @@ namespace ListasNegras.Tests
             }
         }
 
-        public static string BusinessLayer => Path.Combine(RepoRoot, "002_BusinessLayer");
+        public static string BusinessLayer => Path.Combine(RepoRoot, "ListasNegras");
 
         public static long Contar(string sql, params SqlParameter[] parametros)
         {
