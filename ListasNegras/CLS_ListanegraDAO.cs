@@ -40,10 +40,9 @@ public class CLS_ListanegraDAO
     {
         try
         {
-            string ConnectString = this.ConnectionString;
             string QuerySQL = System.IO.File.ReadAllText(DirscriptsUPDATE);
             string QuerySqlSinParametros = QuerySQL.Replace("@FECHA_ALTA", "'" + SqlText(FHA_ALTA) + "'");
-            DataTable DT_Result = SqlHelper.ExecuteDatatable(QuerySqlSinParametros, ConnectString, 999);
+            DataTable DT_Result = SqlHelper.ExecuteDatatable(QuerySqlSinParametros, ConnectionString, 999);
             return DT_Result.Rows[0]["ErrMessage"].ToString();
 
         }
@@ -56,8 +55,7 @@ public class CLS_ListanegraDAO
 
     public void BulkIns(DataTable dt, string TableName)
     {
-        string ConnectString = this.ConnectionString;
-        using (SqlBulkCopy copy = new SqlBulkCopy(ConnectString))
+        using (SqlBulkCopy copy = new SqlBulkCopy(ConnectionString))
         {
             copy.DestinationTableName = TableName;
             copy.BulkCopyTimeout = 1000;
@@ -70,9 +68,8 @@ public class CLS_ListanegraDAO
     {
         try
         {
-            string Constring = this.ConnectionString;
-            string TruncateHBA = "truncate table " + TableName + "";
-            SqlHelper.ExecuteNonQuery(TruncateHBA, Constring);
+            string TruncateSQL = "truncate table " + TableName + "";
+            SqlHelper.ExecuteNonQuery(TruncateSQL, ConnectionString);
         }
         catch (Exception ex)
         {
@@ -84,25 +81,24 @@ public class CLS_ListanegraDAO
     {
         try
         {
-            string Constring = this.ConnectionString;
             int Catalogo_Id = 0;
             var rows = ds.Tables["Catalogo"].Select("Nombre='" + SqlText(Catalogo) + "'");
             Catalogo_Id = Convert.ToInt32(rows[0]["Catalogo_Id"]);
             var Fields = ds.Tables["Fields"].Select(string.Format("Catalogo_Id={0}", Catalogo_Id));
             var rowFields = ds.Tables["Field"].Select(string.Format("Fields_Id={0}", Fields[0]["Fields_Id"]));
 
-            var Exluir = ""; string SQL;
+            var Excluir = ""; string SQL;
             foreach (System.Data.DataRow _DR in rowFields)
             {
                 if (_DR["Excluir"].ToString() == "1")
                 {
-                    Exluir += "'" + SqlText(_DR["FieldLORVAVEX"].ToString()) + "',";
+                    Excluir += "'" + SqlText(_DR["FieldLORVAVEX"].ToString()) + "',";
                 }
             }
-            if (!string.IsNullOrEmpty(Exluir))
-                Exluir = "," + Exluir.Substring(0, Exluir.Length - 1);
-            SQL = @"SELECT count(*) FROM Information_Schema.Columns WHERE TABLE_NAME = '" + SqlText(BookNameP) + "' and COLUMN_NAME not in ('CVE_ENC','FHA_ALTA','Usuario'" + Exluir + ")";
-            object oDATA = SqlHelper.ExecuteScalar(SQL, Constring);
+            if (!string.IsNullOrEmpty(Excluir))
+                Excluir = "," + Excluir.Substring(0, Excluir.Length - 1);
+            SQL = @"SELECT count(*) FROM Information_Schema.Columns WHERE TABLE_NAME = '" + SqlText(BookNameP) + "' and COLUMN_NAME not in ('CVE_ENC','FHA_ALTA','Usuario'" + Excluir + ")";
+            object oDATA = SqlHelper.ExecuteScalar(SQL, ConnectionString);
             return Convert.ToInt32(oDATA);
         }
         catch
@@ -116,9 +112,8 @@ public class CLS_ListanegraDAO
         try
         {
             DataTable dt;
-            string connectionStr = ConnectionString;
             string sql1 = "SELECT TOP 1 [Version] FROM LayoutVesionLN WHERE Article='" + SqlText(Article) + "' and num_doc>0 ORDER BY FHA_ALTA DESC";
-            dt = SqlHelper.ExecuteDatatable(sql1, connectionStr);
+            dt = SqlHelper.ExecuteDatatable(sql1, ConnectionString);
             if (dt != null && dt.Rows.Count > 0)
             {
                 string Current_Version = string.IsNullOrEmpty(dt.Rows[0]["Version"].ToString()) ? "0" : dt.Rows[0]["Version"].ToString();
@@ -141,10 +136,9 @@ public class CLS_ListanegraDAO
             string TableName = string.Empty;
             int Catalogo_Id = 0;
             bool IsNewTable = false;
-            string Constring = this.ConnectionString;
             DataTable ListColumns = new DataTable();
             DataTable dt = new DataTable();
-            string FieldCol = string.Empty; string ListFieldTest = string.Empty;
+            string FieldCol = string.Empty; string ListNewFields = string.Empty;
             ListColumns.Columns.Add("COLUMN_NAME", typeof(string));
             List<DataRow> ListNewColumn = new List<DataRow>();
             DataRow[] rows;
@@ -153,7 +147,7 @@ public class CLS_ListanegraDAO
             {
                 foreach (DataRow _dr in ds.Tables["Catalogo"].Rows)
                 {
-                    ListFieldTest = string.Empty;
+                    ListNewFields = string.Empty;
                     st = new StringBuilder();
                     Catalogo_Id = Convert.ToInt32(_dr["Catalogo_Id"]);
 
@@ -163,7 +157,7 @@ public class CLS_ListanegraDAO
                         TableName = row1[0]["Tabla"].ToString();
                     }
 
-                    if (Convert.ToInt32(CheckExistingTable(TableName)) == 0)
+                    if (CheckExistingTable(TableName) == 0)
                     {
                         var Fields = ds.Tables["Fields"].Select(string.Format("Catalogo_Id={0}", Catalogo_Id));
                         var rowFields = ds.Tables["Field"].Select(string.Format("Fields_Id={0}", Fields[0]["Fields_Id"]));
@@ -174,17 +168,14 @@ public class CLS_ListanegraDAO
 
                         if (!string.IsNullOrEmpty(st.ToString()))
                         {
-                            SqlHelper.ExecuteNonQuery(st.ToString(), Constring);
+                            SqlHelper.ExecuteNonQuery(st.ToString(), ConnectionString);
                             InsertBitacoraLN("Crear tabla " + TableName, Article, _dr["Nombre"].ToString(), "OK", "");
                             IsNewTable = true;
                         }
                     }
 
                     //Columnas actuales de la BD
-                    if (IsNewTable)
-                        dt = SqlHelper.ExecuteDatatable("select top(0) * from " + TableName, Constring);
-                    else
-                        dt = SqlHelper.ExecuteDatatable("select top(0) * from " + TableName, Constring);
+                    dt = SqlHelper.ExecuteDatatable("select top(0) * from " + TableName, ConnectionString);
 
                     foreach (DataColumn Col in dt.Columns)
                     {
@@ -217,7 +208,7 @@ public class CLS_ListanegraDAO
                                             st.AppendLine("ALTER TABLE " + TableName + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " DATETIME NULL;");
                                         if (_DR["TipoLORVAVEX"].ToString() == "BIT")
                                             st.AppendLine("ALTER TABLE " + TableName + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " BIT NULL;");
-                                        ListFieldTest += _DR["FieldLORVAVEX"].ToString() + ",";
+                                        ListNewFields += _DR["FieldLORVAVEX"].ToString() + ",";
                                     }
                                     else
                                     {
@@ -228,18 +219,18 @@ public class CLS_ListanegraDAO
                                         if (_DR["TipoLORVAVEX"].ToString() == "BIT")
                                             st.AppendLine("ALTER TABLE " + TableName + " ADD " + SqlName(_DR["FieldLORVAVEX"].ToString()) + " BIT NULL;");
                                         ListNewColumn.Add(_DR);
-                                        ListFieldTest += _DR["FieldLORVAVEX"].ToString() + ",";
+                                        ListNewFields += _DR["FieldLORVAVEX"].ToString() + ",";
                                     }
                                 }
                             }
-                            if (!string.IsNullOrEmpty(ListFieldTest))
+                            if (!string.IsNullOrEmpty(ListNewFields))
                             {
-                                ListFieldTest = ListFieldTest.Substring(0, ListFieldTest.Length - 1);
+                                ListNewFields = ListNewFields.Substring(0, ListNewFields.Length - 1);
                             }
                             if (!string.IsNullOrEmpty(st.ToString()))
                             {
-                                SqlHelper.ExecuteNonQuery(st.ToString(), Constring);
-                                InsertBitacoraLN("Crear nuevos campos", Article.Replace("LN", ""), _dr["Nombre"].ToString(), "OK", "Campos nuevos creados " + ListFieldTest);
+                                SqlHelper.ExecuteNonQuery(st.ToString(), ConnectionString);
+                                InsertBitacoraLN("Crear nuevos campos", Article.Replace("LN", ""), _dr["Nombre"].ToString(), "OK", "Campos nuevos creados " + ListNewFields);
                             }
                             ListColumns.Clear();
                         }
@@ -261,11 +252,10 @@ public class CLS_ListanegraDAO
         try
         {
             StringBuilder sb = new StringBuilder();
-            string Constring = this.ConnectionString;
             sb.AppendLine("IF ((SELECT COUNT(*) FROM LayoutVesionLN WHERE [Version]='" + SqlText(VersionLayout) + "' and Article ='" + SqlText(Article) + "')=0) BEGIN");
             sb.AppendLine("    INSERT INTO LayoutVesionLN ([FHA_ALTA], [Article], [Version]) values (getdate(), '" + SqlText(Article) + "', '" + SqlText(VersionLayout) + "')");
             sb.AppendLine("END");
-            SqlHelper.ExecuteNonQuery(sb.ToString(), Constring);
+            SqlHelper.ExecuteNonQuery(sb.ToString(), ConnectionString);
         }
         catch (Exception ex)
         {
@@ -305,7 +295,6 @@ public class CLS_ListanegraDAO
         try
         {
             DataTable dt;
-            string connectionStr = ConnectionString;
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("IF OBJECT_ID('" + SqlText(TableName) + "') IS NOT NULL");
             sb.AppendLine("BEGIN");
@@ -314,7 +303,7 @@ public class CLS_ListanegraDAO
             sb.AppendLine("ELSE BEGIN");
             sb.AppendLine("	SELECT 0 AS Res");
             sb.AppendLine("END");
-            dt = SqlHelper.ExecuteDatatable(sb.ToString(), connectionStr);
+            dt = SqlHelper.ExecuteDatatable(sb.ToString(), ConnectionString);
             if (dt != null && dt.Rows.Count > 0)
             {
                 return Convert.ToInt32(dt.Rows[0]["Res"].ToString());
@@ -327,12 +316,12 @@ public class CLS_ListanegraDAO
         }
     }
 
-    public DataTable FullTableLN(string TableName, string CadedaSQL)
+    public DataTable FullTableLN(string TableName, string CadenaSQL)
     {
         string QuerySQl = string.Empty;
         try
         {
-            QuerySQl = "select " + CadedaSQL + " from " + TableName + " where isnull(Descargado,0)=1 and ISNULL(eliminado,0)=0";
+            QuerySQl = "select " + CadenaSQL + " from " + TableName + " where isnull(Descargado,0)=1 and ISNULL(eliminado,0)=0";
 
             DataTable dt = SqlHelper.ExecuteDatatable(QuerySQl, ConnectionString);
             return dt;
@@ -348,9 +337,8 @@ public class CLS_ListanegraDAO
         try
         {
             StringBuilder sb = new StringBuilder();
-            string Constring = this.ConnectionString;
             sb.AppendLine("INSERT INTO BitacoraLN ([FHA_ALTA], [Accion],[Articulo], [Catalogo],[Estatus],[Mensaje]) values (getdate(), '" + SqlText(Accion) + "','" + SqlText(Articulo) + "', '" + SqlText(Catalogo) + "','" + SqlText(Estatus) + "','" + mensaje.Replace("'", "") + "')");
-            SqlHelper.ExecuteNonQuery(sb.ToString(), Constring);
+            SqlHelper.ExecuteNonQuery(sb.ToString(), ConnectionString);
         }
         catch (Exception ex)
         {
@@ -362,8 +350,7 @@ public class CLS_ListanegraDAO
     {
         try
         {
-            string ConnectString = this.ConnectionString;
-            DataTable ds = new DataTable();
+            DataTable dt;
             StringBuilder st = new StringBuilder();
             st.AppendLine("CREATE TABLE #Descargados (ArticuloWS NVARCHAR(5),TipoWS NVARCHAR(100),TotalesWS INT)");
             st.AppendLine("INSERT INTO #Descargados SELECT '69' AS ArticuloWS,Tipo AS TipoWS,COUNT(Tipo) AS TotalesWS");
@@ -388,7 +375,7 @@ public class CLS_ListanegraDAO
             st.AppendLine("GROUP BY Tipo");
             st.AppendLine("");
             st.AppendLine("INSERT INTO ENC_BitacoraControl_LN (FHA_ALTA,FHA_Inicio,FHA_Fin,FHA_CAMBIO_SAT_69,FHA_CAMBIO_DOC_69,FHA_CAMBIO_SAT_69B,FHA_CAMBIO_DOC_69B)");
-            st.AppendLine("values (getdate(),'" + SqlText(FHAINI.ToString()) + "','" + SqlText(FHAFIN.ToString()) + "','" + SqlText(FHA_CAMBIO_SAT_69) + "','" + SqlText(FHA_CAMBIO_DOC_69) + "','" + SqlText(FHA_CAMBIO_SAT_69B) + "','" + SqlText(FHA_CAMBIO_DOC_69B) + "')");
+            st.AppendLine("values (getdate(),'" + SqlText(FHAINI) + "','" + SqlText(FHAFIN) + "','" + SqlText(FHA_CAMBIO_SAT_69) + "','" + SqlText(FHA_CAMBIO_DOC_69) + "','" + SqlText(FHA_CAMBIO_SAT_69B) + "','" + SqlText(FHA_CAMBIO_DOC_69B) + "')");
             st.AppendLine("DECLARE @ID INT");
             st.AppendLine("SET @ID =@@IDENTITY");
             st.AppendLine("INSERT INTO DET_BitacoraControl_LN(IdDet,ArticuloWS,TipoWS,Tot_DescargadoWS ,Tot_EliminadosWS,GranTotalWS)");
@@ -398,9 +385,9 @@ public class CLS_ListanegraDAO
             st.AppendLine("DROP TABLE #Eliminados ");
             st.AppendLine("DROP TABLE #Descargados");
             st.AppendLine("SELECT  @ID AS ID");
-            ds = SqlHelper.ExecuteDatatable(st.ToString(), ConnectString, 999);
-            if (ds != null && ds.Rows.Count > 0)
-                return Convert.ToInt32(ds.Rows[0]["ID"].ToString());
+            dt = SqlHelper.ExecuteDatatable(st.ToString(), ConnectionString, 999);
+            if (dt != null && dt.Rows.Count > 0)
+                return Convert.ToInt32(dt.Rows[0]["ID"].ToString());
             return 1;
         }
         catch (Exception ex)
@@ -413,10 +400,9 @@ public class CLS_ListanegraDAO
     {
         try
         {
-            string Constring = this.ConnectionString;
             DataTable ListColumns = new DataTable();
             DataTable dt = new DataTable();
-            string ListFieldTest = string.Empty;
+            string ListNewFields = string.Empty;
             ListColumns.Columns.Add("COLUMN_NAME", typeof(string));
             List<DataRow> ListNewColumn = new List<DataRow>();
             DataRow[] rows;
@@ -424,7 +410,7 @@ public class CLS_ListanegraDAO
 
             if (Article == "LN69" || Article == "LN69B")
             {
-                ListFieldTest = string.Empty;
+                ListNewFields = string.Empty;
                 var xs = new DataSet();
                 if (Article == "LN69B")
                     xs.ReadXml(ListLN69BLocal);
@@ -432,7 +418,7 @@ public class CLS_ListanegraDAO
                     xs.ReadXml(ListLN69Local);
 
                 //Columnas actuales de la BD
-                dt = SqlHelper.ExecuteDatatable("select top(0) * from " + Article, Constring);
+                dt = SqlHelper.ExecuteDatatable("select top(0) * from " + Article, ConnectionString);
 
                 st = new StringBuilder();
                 foreach (DataColumn Col in dt.Columns)
@@ -459,17 +445,17 @@ public class CLS_ListanegraDAO
                         if (_DR["FieldType"].ToString() == "BIT")
                             FieldType = "[BIT]";
                         st.AppendLine("ALTER TABLE " + Article + " ADD " + SqlName(_DR["FieldName"].ToString()) + " " + FieldType + " NULL;");
-                        ListFieldTest += _DR["FieldName"].ToString() + ",";
+                        ListNewFields += _DR["FieldName"].ToString() + ",";
                     }
                 }
-                if (!string.IsNullOrEmpty(ListFieldTest))
+                if (!string.IsNullOrEmpty(ListNewFields))
                 {
-                    ListFieldTest = ListFieldTest.Substring(0, ListFieldTest.Length - 1);
+                    ListNewFields = ListNewFields.Substring(0, ListNewFields.Length - 1);
                 }
                 if (!string.IsNullOrEmpty(st.ToString()))
                 {
-                    SqlHelper.ExecuteNonQuery(st.ToString(), Constring);
-                    InsertBitacoraLN("Crear nuevos campos " + Article.Replace("LN", ""), Article.Replace("LN", ""), Article, "OK", "Campos nuevos creados " + ListFieldTest);
+                    SqlHelper.ExecuteNonQuery(st.ToString(), ConnectionString);
+                    InsertBitacoraLN("Crear nuevos campos " + Article.Replace("LN", ""), Article.Replace("LN", ""), Article, "OK", "Campos nuevos creados " + ListNewFields);
                 }
 
             }
