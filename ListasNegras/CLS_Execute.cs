@@ -79,7 +79,7 @@ public class CLS_Execute
         catch (Exception ex)
         {
 
-            ResponseSZ = (CLS_ServerZeroClient.Response)GetResponseFromString(IDbitacora + "|" + false + "|" + ex.Message + "|||||||");
+            ResponseSZ = GetResponseFromString(IDbitacora + "|" + false + "|" + ex.Message + "|||||||");
             return ResponseSZ;
         }
     }
@@ -93,7 +93,7 @@ public class CLS_Execute
             string[] FullResult = _result.Split('|');
 
             if (FullResult.Length < 10) return ZSResponse;
-            ZSResponse.OK = FullResult[1] == "true" ? true : false;
+            ZSResponse.OK = FullResult[1] == "true";
             ZSResponse.Description = FullResult[2];
 
             DataTable OUTPUT = new DataTable("Response");
