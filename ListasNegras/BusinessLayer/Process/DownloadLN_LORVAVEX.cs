@@ -86,7 +86,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
             {
                 if (this.LorvavexProcess == null)
                 {
-                    var cLS_LorvavexProcess_BAL = new CLS_LorvavexProcess_BAL();
                     this.LorvavexProcess = new CLS_LorvavexProcess_Info
                     {
                         Id = 1,
@@ -95,7 +94,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                         NAME = "DescargaListas",
                         DESCRIPTION = "Descarga las listas negras 69 y 69B desde el servidor de Lorvavex",
                         ISAUTO = true,
-                        SERVER0 = (string.IsNullOrEmpty(IDProcess) ? false : true),
+                        SERVER0 = !string.IsNullOrEmpty(IDProcess),
                         FORM = false,
                         SERVER0IP = "localhost",
                         SERVER0PORT = 3578
@@ -310,13 +309,10 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
         {
             CLS_ListanegraBAL listasBAL = new CLS_ListanegraBAL();
             CLS_ListanegraDAO listaDAL = new CLS_ListanegraDAO();
-            string path = string.Empty;
-            string pathHistorial = string.Empty;
             string FHAINI = string.Empty;
             string FechaPublicacionSAT_69B = string.Empty;
             string FechaPublicacionSAT_69 = string.Empty;
             List<string> Archivos = new List<string>();
-            string ListExcelNoEncontrados = string.Empty;
             string Fallo = string.Empty;
             bool result = true;
             try
@@ -479,7 +475,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 // stop.
                 CloseBitacora(ref result, ref listasBAL, ref listaDAL, FHAINI);
 
-                if (this.HasError == true)
+                if (this.HasError)
                     this.StopByError();
                 else
                 {
@@ -529,7 +525,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
 
 
 
-                if (this.HasError == true)
+                if (this.HasError)
                     this.StopByError();
                 else
                 {
@@ -756,7 +752,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 {
                     NumeroProceso++;
                     string[] arrayDatoArticulo = ArchivoEntidad.Split('|');
-                    ProcesoActual = "Descargando publicacion " + arrayDatoArticulo[3].ToString() + "."; IDProcesoActual = string.Format("7.{0}", NumeroProceso);
+                    ProcesoActual = "Descargando publicacion " + arrayDatoArticulo[3] + "."; IDProcesoActual = string.Format("7.{0}", NumeroProceso);
                     // A failure downloading one file is ignored and the loop moves on. A file that
                     // is still missing is caught later by ImportLN and reported as not found.
                     try
@@ -818,12 +814,12 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                         // Path must end with a separator because the file name is appended
                         // directly to build the full path.
                         RutaArchivo = string.Format("{0}{1}", Path, arrayDatoArticulo[0]);
-                        ProcesoActual = "Importando publicacion " + arrayDatoArticulo[3].ToString() + "."; IDProcesoActual = "8." + NumeroProceso.ToString();
+                        ProcesoActual = "Importando publicacion " + arrayDatoArticulo[3] + "."; IDProcesoActual = "8." + NumeroProceso.ToString();
                         if (System.IO.File.Exists(RutaArchivo))
                         {
-                            ListaDAL.InsertBitacoraLN("Iniciar importacion de catalogo " + arrayDatoArticulo[3].ToString(), arrayDatoArticulo[2].ToString(), arrayDatoArticulo[3].ToString(), "", "");
+                            ListaDAL.InsertBitacoraLN("Iniciar importacion de catalogo " + arrayDatoArticulo[3], arrayDatoArticulo[2], arrayDatoArticulo[3], "", "");
                             ListasBAL.ProcessFiles(Path, ArchivoEntidad);
-                            ListaDAL.InsertBitacoraLN("Finzalizo importacion de catalogo " + arrayDatoArticulo[3].ToString(), arrayDatoArticulo[2].ToString(), arrayDatoArticulo[3].ToString(), "OK", "");
+                            ListaDAL.InsertBitacoraLN("Finzalizo importacion de catalogo " + arrayDatoArticulo[3], arrayDatoArticulo[2], arrayDatoArticulo[3], "OK", "");
                         }
                         else
                         {
@@ -831,10 +827,10 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                             // for the results mail.
                             if (string.IsNullOrEmpty(ListExcelNoEncontrados))
                             {
-                                ListExcelNoEncontrados = arrayDatoArticulo[0].ToString();
+                                ListExcelNoEncontrados = arrayDatoArticulo[0];
                             }
                             else
-                                ListExcelNoEncontrados = ListExcelNoEncontrados + ";" + arrayDatoArticulo[0].ToString();
+                                ListExcelNoEncontrados = ListExcelNoEncontrados + ";" + arrayDatoArticulo[0];
                         }
                     }
                     catch (Exception ex)
@@ -859,9 +855,9 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
             try
             {
                 ListaDAL.InsertBitacoraLN("Iniciar actualizacion de tablas LN69 y LN69B", "", "", "OK", "");
-                string FHAFIN = ListaDAL.InsertOrUpdateLN(FHAINI); //String de la excucion del Scrit 
+                string ResultUpdateOrInsertLN = ListaDAL.InsertOrUpdateLN(FHAINI); //String de la excucion del Scrit 
                 _result = true;
-                return FHAFIN;
+                return ResultUpdateOrInsertLN;
             }
             catch (Exception ex)
             {
@@ -991,14 +987,14 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 ProcesoActual = "Validar espacio en disco."; IDProcesoActual = "1.1";
                 DriveInfo[] allDrives = DriveInfo.GetDrives();
                 DirectoryInfo info = new DirectoryInfo(ListasBAL.ConfigListaNegraInfo.Descargas);
-                string RuteDownload = string.Format("{0}", info.Root); //Descargas/LNSAT.2018-01-01_09-29-44/LN69N_2018-01-01_09-29-44.xls
+                string RuteDownload = info.Root.ToString(); //Descargas/LNSAT.2018-01-01_09-29-44/LN69N_2018-01-01_09-29-44.xls
 
                 foreach (var drive in allDrives)
                 {
                     // The drive is matched by its root name against the root of the download
                     // folder, as in "C:\". If no ready drive matches, no check is made and the
                     // step passes.
-                    if (drive.IsReady == true && drive.Name == RuteDownload)
+                    if (drive.IsReady && drive.Name == RuteDownload)
                     {
                         decimal FreeSpace = 0.0M;
                         // Only the listed spellings of MB and GB are recognised; any other Type
@@ -1064,7 +1060,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 return Convert.ToDecimal(partes[0] + "." + partes[1].Substring(0, partes[1].Length));
         }
 
-        #region
+        #region Eventos
         private void Callback_GralCallBack(object sender, CLS_BackgroundResponse e)
         {
             string stepCustom = e.Response.StepCustom;
