@@ -97,13 +97,13 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 #region CREACION DE DIRECTORIOS POR DEFAULT
                 fecha = DateTime.Now.ToString("yyyy-MM-dd H:mm:ss.fff");
                 if (!File.Exists(ConfigListaNegraInfo.ListDownload))
-                    CreateFileDefault(ConfigListaNegraInfo.ListDownload, "DownloadExcel.xml", Properties.Resources.DownloadExcel.ToString());
+                    CreateFileDefault(ConfigListaNegraInfo.ListDownload, "DownloadExcel.xml", Properties.Resources.DownloadExcel);
                 if (!File.Exists(ConfigListaNegraInfo.ListArt69))
-                    CreateFileDefault(ConfigListaNegraInfo.ListArt69, "XML_ART_69.xml", Properties.Resources.XML_ART_69.ToString());
+                    CreateFileDefault(ConfigListaNegraInfo.ListArt69, "XML_ART_69.xml", Properties.Resources.XML_ART_69);
                 if (!File.Exists(ConfigListaNegraInfo.ListArt69B))
-                    CreateFileDefault(ConfigListaNegraInfo.ListArt69B, "XML_ART_69B.xml", Properties.Resources.XML_ART_69B.ToString());
+                    CreateFileDefault(ConfigListaNegraInfo.ListArt69B, "XML_ART_69B.xml", Properties.Resources.XML_ART_69B);
                 if (!File.Exists(ConfigListaNegraInfo.DirscriptsUPDATE))
-                    CreateFileDefault(ConfigListaNegraInfo.DirscriptsUPDATE, "UpdateOrInsertLN.sql", Properties.Resources.UpdateOrInsertLN.ToString());
+                    CreateFileDefault(ConfigListaNegraInfo.DirscriptsUPDATE, "UpdateOrInsertLN.sql", Properties.Resources.UpdateOrInsertLN);
                 // Each default file that was recreated has its name added with a trailing comma.
                 // One trailing comma is removed for the email. Example:
                 // "DownloadExcel.xml,XML_ART_69.xml," becomes "DownloadExcel.xml,XML_ART_69.xml".
@@ -131,7 +131,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     if (!string.IsNullOrEmpty(Errores1) && !Errores1.Contains("Error la Validar CatalogosSAT"))
                         NotificacionesSAT = Errores69 + Errores1;
                     else
-                        NotificacionesSAT = (Errores69 + string.Empty);
+                        NotificacionesSAT = Errores69;
                 }
                 else
                 {
@@ -282,20 +282,20 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                         // Valida si el archivo existe o no
                         if (File.Exists(Excel))
                         {
-                            ListaDAL.InsertBitacoraLN("Iniciar importacion de catalogo " + ArrayArchivo[3].ToString(), ArrayArchivo[2].ToString(), ArrayArchivo[3].ToString(), "", "");
+                            ListaDAL.InsertBitacoraLN("Iniciar importacion de catalogo " + ArrayArchivo[3], ArrayArchivo[2], ArrayArchivo[3], "", "");
                             ProcessFiles(Descargas, file);
-                            ListaDAL.InsertBitacoraLN("Finzalizo importacion de catalogo " + ArrayArchivo[3].ToString(), ArrayArchivo[2].ToString(), ArrayArchivo[3].ToString(), "OK", "");
+                            ListaDAL.InsertBitacoraLN("Finzalizo importacion de catalogo " + ArrayArchivo[3], ArrayArchivo[2], ArrayArchivo[3], "OK", "");
 
                         }
                         else
                         {
                             if (string.IsNullOrEmpty(ListExcelNoEncontrados))
                             {
-                                ListExcelNoEncontrados = ArrayArchivo[0].ToString();
+                                ListExcelNoEncontrados = ArrayArchivo[0];
                             }
                             else
                             {
-                                ListExcelNoEncontrados = ListExcelNoEncontrados + ";" + ArrayArchivo[0].ToString();
+                                ListExcelNoEncontrados = ListExcelNoEncontrados + ";" + ArrayArchivo[0];
                             }
                         }
                     }
@@ -402,7 +402,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             try
             {
                 string fileName = ArrayArchivo[0];
-                string url = ArrayArchivo[4].ToString();
+                string url = ArrayArchivo[4];
                 /// Saber si existe el archivo CSV, se elimina para descargar uno nuevo
                 string filePathCV = string.Format("{0}{1}", path, fileName);
                 if (File.Exists(filePathCV))
@@ -412,11 +412,11 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 ///OBTENER LINK DE DESCARGA
                 WebClient wcClient = new WebClient();
                 wcClient.DownloadFile(url, path + fileName);
-                ListaDAL.InsertBitacoraLN("Descarga de Catalogo " + ArrayArchivo[3].ToString(), ArrayArchivo[2].ToString(), ArrayArchivo[3].ToString(), "OK", url);
+                ListaDAL.InsertBitacoraLN("Descarga de Catalogo " + ArrayArchivo[3], ArrayArchivo[2], ArrayArchivo[3], "OK", url);
             }
             catch (Exception e)
             {
-                ListaDAL.InsertBitacoraLN("Descarga de Catalogo " + ArrayArchivo[3].ToString() + " (" + ArrayArchivo[4].ToString() + ")", ArrayArchivo[2].ToString(), ArrayArchivo[3].ToString(), "Error", e.Message);
+                ListaDAL.InsertBitacoraLN("Descarga de Catalogo " + ArrayArchivo[3] + " (" + ArrayArchivo[4] + ")", ArrayArchivo[2], ArrayArchivo[3], "Error", e.Message);
             }
         }
         /// <method>ProcessFiles</method>
@@ -431,7 +431,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             string tableName = ArrayArchivo[1];
             string Articulo = ArrayArchivo[2];
             string fecha = "";
-            System.Globalization.CultureInfo provider = new System.Globalization.CultureInfo("es-MX");
             CLS_ListanegraDAO ListaDAL = new CLS_ListanegraDAO
             {
                 ConnectionString = ConnectionString,
@@ -447,7 +446,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 DataTable dt_file = new DataTable();
                 string Excel = path + fileName;
                 /// Se sabe que siempre son CSV
-                DataTable dt_Data = CLS_Excel.GetCSVFile69New(Excel, Articulo == "69B" ? this.Art69B : this.Art69, ArrayArchivo[3].ToString(), Articulo);
+                DataTable dt_Data = CLS_Excel.GetCSVFile69New(Excel, Articulo == "69B" ? this.Art69B : this.Art69, ArrayArchivo[3], Articulo);
                 DataRow dr;
                 #endregion
 
@@ -459,7 +458,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     string[] linea1 = lineas[0].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     this.FechaPublicacionDOC_69B = linea1[0].Substring(27);
 
-                    dt_file = SetTableArt69And69B(dt_Data, ArrayArchivo[3].ToString(), Art69B, "69B", tableName);
+                    dt_file = SetTableArt69And69B(dt_Data, ArrayArchivo[3], Art69B, "69B", tableName);
                     // Stored for later use by other members, and replaced by each 69B file in
                     // turn.
                     dt_lista69b = dt_file;
@@ -470,7 +469,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 }
                 else if (Articulo == "69")
                 {
-                    dt_file = SetTableArt69And69B(dt_Data, ArrayArchivo[3].ToString(), Art69, "69", tableName);
+                    dt_file = SetTableArt69And69B(dt_Data, ArrayArchivo[3], Art69, "69", tableName);
                     if (dt_file != null && dt_file.Rows.Count > 0)
                     {
                         ListaDAL.BulkIns(dt_file, tableName);
@@ -503,13 +502,13 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 {
                     // Counts use FilaInicial, which the last GetPositionsArt69And69B call set for
                     // this catalog.
-                    ParamsImport = VerificarColumnasDocAndBD(Excel, FilaInicial, tableName, Art69, ArrayArchivo[3].ToString());
-                    ListaDAL.InsertBitacoraLN("Verificar columnas de arhivo " + ArrayArchivo[0].ToString(), Articulo, ArrayArchivo[3].ToString(), "OK", "ColumnasBD:" + ParamsImport[0].ToString() + "; ColumnasDoc: " + ParamsImport[1].ToString() + "; Dif_Columnas: " + ParamsImport[2].ToString() + "; ColumExtras: " + ParamsImport[3].ToString());
+                    ParamsImport = VerificarColumnasDocAndBD(Excel, FilaInicial, tableName, Art69, ArrayArchivo[3]);
+                    ListaDAL.InsertBitacoraLN("Verificar columnas de arhivo " + ArrayArchivo[0], Articulo, ArrayArchivo[3], "OK", "ColumnasBD:" + ParamsImport[0] + "; ColumnasDoc: " + ParamsImport[1] + "; Dif_Columnas: " + ParamsImport[2] + "; ColumExtras: " + ParamsImport[3]);
                 }
                 else
                 {
-                    ParamsImport = VerificarColumnasDocAndBD(Excel, FilaInicial, tableName, Art69B, ArrayArchivo[3].ToString());
-                    ListaDAL.InsertBitacoraLN("Verificar columnas de arhivo " + ArrayArchivo[0].ToString(), Articulo, ArrayArchivo[3].ToString(), "OK", "ColumnasBD:" + ParamsImport[0].ToString() + "; ColumnasDoc: " + ParamsImport[1].ToString() + "; Dif_Columnas: " + ParamsImport[2].ToString() + "; ColumExtras: " + ParamsImport[3].ToString());
+                    ParamsImport = VerificarColumnasDocAndBD(Excel, FilaInicial, tableName, Art69B, ArrayArchivo[3]);
+                    ListaDAL.InsertBitacoraLN("Verificar columnas de arhivo " + ArrayArchivo[0], Articulo, ArrayArchivo[3], "OK", "ColumnasBD:" + ParamsImport[0] + "; ColumnasDoc: " + ParamsImport[1] + "; Dif_Columnas: " + ParamsImport[2] + "; ColumExtras: " + ParamsImport[3]);
                 }
 
                 // One summary row is added per imported file. It holds the table name, row counts
@@ -528,7 +527,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             }
             catch (Exception ex)
             {
-                ListaDAL.InsertBitacoraLN("Importar catalogo " + ArrayArchivo[3].ToString(), Articulo, ArrayArchivo[3].ToString(), "ERROR", ex.Message);
+                ListaDAL.InsertBitacoraLN("Importar catalogo " + ArrayArchivo[3], Articulo, ArrayArchivo[3], "ERROR", ex.Message);
                 throw new Exception("Process File " + fileName + ": Fcha: " + fecha + ex.Message);
             }
         }
@@ -638,11 +637,11 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                             // using the row's own Tipo as the expected status.
                             if (dr["Articulo"].ToString() == "69")
                             {
-                                respuestaANASA = GetAriculo69(dr["RFC"].ToString().ToString().ToUpper(), dr["Estatus"].ToString());
+                                respuestaANASA = GetAriculo69(dr["RFC"].ToString().ToUpper(), dr["Estatus"].ToString());
                             }
                             else
                             {
-                                respuestaANASA = GetArticulo69B(dr["RFC"].ToString().ToString().ToUpper(), dr["Estatus"].ToString());
+                                respuestaANASA = GetArticulo69B(dr["RFC"].ToString().ToUpper(), dr["Estatus"].ToString());
                             }
                             // Rows from Eliminados.csv are deleted entries. For them an empty
                             // answer counts as correct. For every other file, a non-empty answer
@@ -769,14 +768,14 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                         // Three sends differ only in the attachment list. If the zip was not
                         // written, the mail still goes out without it.
                         if (File.Exists(pathZip))
-                            CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, int.Parse(ConfigListaNegraInfo.SmtpPort.ToString()),
+                            CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, ConfigListaNegraInfo.SmtpPort,
                                                         ConfigListaNegraInfo.SmtpUserName,
                                                         ConfigListaNegraInfo.SmtpPassword,
                                                         ConfigListaNegraInfo.EmailSender,
                                                         (HasMensaje) ? "Alerta " + ConfigListaNegraInfo.DisplayFrom : ConfigListaNegraInfo.DisplayFrom, toArray,
                                                         HasMensaje ? "Alerta " + ConfigListaNegraInfo.Asunto : ConfigListaNegraInfo.Asunto, HtmlResultDescarga, false, true, Attachments, ConfigListaNegraInfo.SmtpSSL, !string.IsNullOrEmpty(ConfigListaNegraInfo.CCEmail) ? ccArray : null);
                         else
-                            CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, int.Parse(ConfigListaNegraInfo.SmtpPort.ToString()),
+                            CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, ConfigListaNegraInfo.SmtpPort,
                                                         ConfigListaNegraInfo.SmtpUserName,
                                                         ConfigListaNegraInfo.SmtpPassword,
                                                         ConfigListaNegraInfo.EmailSender,
@@ -785,7 +784,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
 
                     }
                     else
-                        CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, int.Parse(ConfigListaNegraInfo.SmtpPort.ToString()),
+                        CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, ConfigListaNegraInfo.SmtpPort,
                                                     ConfigListaNegraInfo.SmtpUserName,
                                                     ConfigListaNegraInfo.SmtpPassword,
                                                     ConfigListaNegraInfo.EmailSender,
@@ -847,7 +846,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                         string[] data = line.Split(new[] { '>' }, StringSplitOptions.RemoveEmptyEntries);
                         // Example: '<td class="auto-style2" >Información actualizada al 12 de junio de
                         // 2019.</td>' gives "12 de junio de 2019".
-                        Fecha = data[1].ToString().Replace("Información actualizada al ", "").Replace(".", "").Replace("</td", "");
+                        Fecha = data[1].Replace("Información actualizada al ", "").Replace(".", "").Replace("</td", "");
                     }
                 }
                 getFecha.Close();
@@ -923,7 +922,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     {
                         // Header text past the table's columns is reduced to letters, digits and
                         // underscore before it goes into the log. A missing cell is skipped.
-                        ColumExtras = ColumExtras + RemoveSpecialCharacters(arrayLine[i].ToString()) + ";";
+                        ColumExtras = ColumExtras + RemoveSpecialCharacters(arrayLine[i]) + ";";
                     }
                     catch { }
                 }
@@ -986,9 +985,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             try
             {
                 DataTable dt_result = new DataTable();
-                DataTable dt_Response = new DataTable();
                 ValidacionWebService.ValidacionWebService service = new ValidacionWebService.ValidacionWebService();
-                DataSet DSPrueba = new DataSet();
                 AuthSoapHd soapHeader = new AuthSoapHd();
                 soapHeader.UserName = ConfigListaNegraInfo.UserName;
                 soapHeader.Password = ConfigListaNegraInfo.UserPass;
@@ -1079,17 +1076,14 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     ListLN69Local = ConfigListaNegraInfo.ListLN69Local
                 };
                 DataTable Dt_A69_B = new DataTable();
-                System.Globalization.CultureInfo provider = new System.Globalization.CultureInfo("es-MX");
 
-                string fecha = DateTime.Now.ToShortDateString();
                 // Sets FilaInicial, ColumnaInicial, FieldsIdActual, PosicionTipo and SinTipo,
                 // which the loop below and the later column check rely on. It must run before the
                 // loop.
                 GetPositionsArt69And69B(Ds_A, catalogo, Articulo);
-                string connectionDB = ConnectionString;
 
                 // Generar tabla principal
-                Dt_A69_B = SqlHelper.ExecuteDatatable("SELECT TOP(0) * FROM " + tableName, connectionDB);
+                Dt_A69_B = SqlHelper.ExecuteDatatable("SELECT TOP(0) * FROM " + tableName, ConnectionString);
 
                 DataRow dr;
                 // For article 69 the key column normally holds the type, so the header text to
@@ -1097,7 +1091,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 // (SinTipo), the key is the RFC column and the header text is "RFC".
                 string tipo = Articulo == "69" ? "SUPUESTO" : "RFC";
                 if (SinTipo) tipo = "RFC";
-                int cols = 0;
                 string valorOriginal = string.Empty;
                 Boolean UserOK = false;
                 foreach (DataRow dr_archivo in dtFile.Rows)
@@ -1107,7 +1100,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     if (!string.IsNullOrEmpty(dr_archivo[PosicionTipo - 1].ToString()) && dr_archivo[PosicionTipo - 1].ToString() != tipo)
                     {
                         dr = Dt_A69_B.NewRow();
-                        cols = ColumnaInicial - 1;
                         DataRow[] drFieldc;
                         foreach (DataColumn dc in Dt_A69_B.Columns)
                         {
@@ -1477,7 +1469,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                             catch (Exception ex)
                             {
                                 ListaDAL.InsertBitacoraLN("Validando documento", "", "", "ERROR", ex.Message);
-                                sbErrores.AppendLine(string.Format("{0}", ex.ToString()));
+                                sbErrores.AppendLine(ex.ToString());
                             }
                         }
                         // A row is kept only if its RFC is not the twelve-X placeholder and Tipo
@@ -1504,15 +1496,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     // Day and month here are not zero-padded, unlike the folder name. Example: 5
                     // March at 09:07:02 gives "2025350907 02"-style digits without separators, so
                     // two different dates can produce the same file name.
-                    string pathErrorArticulos = string.Format(@"{0}{1}\Logws_Errores_{2}{3}{4}{5}{6}{7}.txt",
-                                                                ConfigListaNegraInfo.LogErrores,
-                                                                DirErroresArt, 
-                                                                DateTime.Now.Date.Year,
-                                                                DateTime.Now.Date.Month,
-                                                                DateTime.Now.Date.Day,
-                                                                DateTime.Now.Hour.ToString("D2"),
-                                                                DateTime.Now.Minute.ToString("D2"),
-                                                                DateTime.Now.Second.ToString("D2"));
                     string pathFullFile = string.Format(@"{0}{1}\Logws_Art{2}_{3}{4}{5}{6}{7}{8}{9}.txt",
                                                          ConfigListaNegraInfo.LogErrores,
                                                          DirErroresArt,
@@ -1883,8 +1866,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 string URLCatalogo = URL.Replace("vinculo.html?page=", "");
                 HtmlAgilityPack.HtmlWeb linkWeb = new HtmlAgilityPack.HtmlWeb();
                 HtmlAgilityPack.HtmlDocument document = linkWeb.Load(URLCatalogo);
-                List<string> Noencontrados = new List<string>();
-                List<string> Noencontrados1 = new List<string>();
                 foreach (HtmlAgilityPack.HtmlNode link in document.DocumentNode.CssSelect("a"))
                 {
                     // These two link texts are expected on the page and have no catalog row, so
@@ -1958,7 +1939,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             // value containing '|' or a line break shifts the columns for readers.
             string PathFile = ConfigListaNegraInfo.Dir_CSV_NASATMP + Archivo + ".csv";
             DataTable tbl_NASATMP;
-            string fields = string.Empty;
             CLS_ListanegraDAO ListaDAL = new CLS_ListanegraDAO
             {
                 ConnectionString = ConnectionString
@@ -2034,7 +2014,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                                                             DateTime.Now.Second.ToString("D2"));
             string PathFile = ConfigListaNegraInfo.Dir_CSV_NASATMP + Archivo + ".csv";
             DataTable tbl_NASATMP;
-            string fields = string.Empty;
             CLS_ListanegraDAO ListaDAL = new CLS_ListanegraDAO
             {
                 ConnectionString = ConnectionString
@@ -2101,8 +2080,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             try
             {
                 string NameFieldAux = string.Empty;
-                string NameFieldInLN2 = string.Empty;
-                System.Data.DataTable dt_LN69_Columns_Fechas = new System.Data.DataTable();
                 DataSet ds_aux = new DataSet();
                 if (Article == "LN69B")
                     ds_aux.ReadXml(ConfigListaNegraInfo.ListLN69BLocal);
@@ -2154,7 +2131,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 var Format = sNumberDate.Split('/');
                 int Day = 0, Month = 0, Year = 0, i = 0;
                 //06-08-18 SE AGREGO ESTO POR QUE VIENEN VACIOS LOS VALORE DE LA FECHA
-                if ((Format[0].ToString() == "" || Format[0].ToString() == " ") && Format.Length == 1)
+                if ((Format[0] == "" || Format[0] == " ") && Format.Length == 1)
                 {
                     if (Convert.ToInt32(Fecha) > 1900) Year = Convert.ToInt32(Fecha);
                 }
@@ -2209,12 +2186,10 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             try
             {
                 ConfigListaNegraInfo = new CLS_ConfigListasNegrasInfo();
-                // Not used below.
-                string AddInLocation = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Replace("file:\\", "");
                 // The configuration is read from the process's current directory, not the assembly
                 // folder. A missing file is recreated encrypted from the embedded default.
                 string ConfigListaNegrasPath = System.Environment.CurrentDirectory + @"\ConfigListasNegrasLORVAVEX.xml";
-                if (!File.Exists(ConfigListaNegrasPath)) CreateFileDefault(ConfigListaNegrasPath, "ConfigListasNegrasLORVAVEX.xml", CLS_Encryption.AES256_Encrypt(Properties.Resources.ConfigListasNegrasLORVAVEX.ToString()));
+                if (!File.Exists(ConfigListaNegrasPath)) CreateFileDefault(ConfigListaNegrasPath, "ConfigListasNegrasLORVAVEX.xml", CLS_Encryption.AES256_Encrypt(Properties.Resources.ConfigListasNegrasLORVAVEX));
 
                 string TextConfigListaNegras = File.ReadAllText(ConfigListaNegrasPath);
                 //Se lee XML que contiene los datos y se convierte en DataSet  
@@ -2436,10 +2411,6 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             };
             try
             {
-                string RowsArt69 = string.Empty;
-                string RowsArt69B = string.Empty;
-                string RowVerificacion = string.Empty;
-                StringBuilder sbFile = new StringBuilder();
                 string DuplicadosMsg = Error == null ? "" : Error;
                 List<string> toArray = ConfigListaNegraInfo.AdminEmail.Split(';').ToList();
                 List<string> ccArray = new List<string>();
@@ -2451,7 +2422,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
 
                 if (toArray != null && toArray.Count > 0)
                 {
-                    CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, int.Parse(ConfigListaNegraInfo.SmtpPort.ToString()), ConfigListaNegraInfo.SmtpUserName, ConfigListaNegraInfo.SmtpPassword, ConfigListaNegraInfo.EmailSender,
+                    CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, ConfigListaNegraInfo.SmtpPort, ConfigListaNegraInfo.SmtpUserName, ConfigListaNegraInfo.SmtpPassword, ConfigListaNegraInfo.EmailSender,
                "Verificacion de espacio en disco duro.", toArray,
                "Verificacion de espacio en disco duro, para descarga de listas negras.", DuplicadosMsg, false, true, null, ConfigListaNegraInfo.SmtpSSL, !string.IsNullOrEmpty(ConfigListaNegraInfo.CCEmail) ? ccArray : null);
                 }
