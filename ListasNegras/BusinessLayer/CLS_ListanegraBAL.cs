@@ -121,22 +121,22 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
 
                 //Se agrega la validacion de URL de SAT
                 string Errores69 = ValidarCatalogosSAT(ConfigListaNegraInfo.URLCatalogo69, "69", DsDownLoad, ListaDAL);
-                string Errores1 = ValidarCatalogosSAT(ConfigListaNegraInfo.URLCatalogo69B, "69B", DsDownLoad, ListaDAL);
+                string Errores69B = ValidarCatalogosSAT(ConfigListaNegraInfo.URLCatalogo69B, "69B", DsDownLoad, ListaDAL);
                 // The notification keeps only real comparison results; text carrying the
                 // validation-failure marker is dropped. Either list alone, or both joined, can be
                 // reported. An empty 69 result with a 69B failure leaves NotificacionesSAT
                 // unchanged.
                 if (!string.IsNullOrEmpty(Errores69) && !Errores69.Contains("Error la Validar CatalogosSAT"))
                 {
-                    if (!string.IsNullOrEmpty(Errores1) && !Errores1.Contains("Error la Validar CatalogosSAT"))
-                        NotificacionesSAT = Errores69 + Errores1;
+                    if (!string.IsNullOrEmpty(Errores69B) && !Errores69B.Contains("Error la Validar CatalogosSAT"))
+                        NotificacionesSAT = Errores69 + Errores69B;
                     else
                         NotificacionesSAT = Errores69;
                 }
                 else
                 {
-                    if (!Errores1.Contains("Error la Validar CatalogosSAT"))
-                        NotificacionesSAT = Errores1;
+                    if (!Errores69B.Contains("Error la Validar CatalogosSAT"))
+                        NotificacionesSAT = Errores69B;
                 }
 
                 /// Recorriendo cada registro del DataSet
@@ -320,7 +320,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                     System.IO.File.Delete(fileTMP);
                 // The old published files are listed now, before the new zip is moved in. The
                 // delete loop below then removes only earlier files and never the new one.
-                string[] _seaqrhFiles = Directory.GetFiles(ConfigListaNegraInfo.Dir_CSV_LORVAVEX);
+                string[] ArchivosAnteriores = Directory.GetFiles(ConfigListaNegraInfo.Dir_CSV_LORVAVEX);
 
 
                 ListaDAL.InsertBitacoraLN("Iniciando generacion de archivo CSV de tabla LN69", "A69", "", "", "");
@@ -349,14 +349,14 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 File.Move(ConfigListaNegraInfo.Dir_CSV_NASATMP + NewFileZip, ConfigListaNegraInfo.Dir_CSV_LORVAVEX + NewFileZip);
 
                 //Escribir Url para descargar
-                string JSONtxt = File.ReadAllText(ConfigListaNegraInfo.URLDownloadCSVTMP);
+                string xmlDownload = File.ReadAllText(ConfigListaNegraInfo.URLDownloadCSVTMP);
                 // The template's placeholders receive the new zip name and today's short date, in
                 // the machine's culture format.
-                JSONtxt = JSONtxt.Replace("@URL69", NewFileZip).Replace("@Fecha69", DateTime.Now.ToShortDateString());
-                CLS_FileAccess.WriteTextFile(ConfigListaNegraInfo.URLDownloadCSV, JSONtxt);
-                ListaDAL.InsertBitacoraLN("Actualizacion de URL de descarga de archivos CSV LORVAVEX", "", "", "OK", JSONtxt);
+                xmlDownload = xmlDownload.Replace("@URL69", NewFileZip).Replace("@Fecha69", DateTime.Now.ToShortDateString());
+                CLS_FileAccess.WriteTextFile(ConfigListaNegraInfo.URLDownloadCSV, xmlDownload);
+                ListaDAL.InsertBitacoraLN("Actualizacion de URL de descarga de archivos CSV LORVAVEX", "", "", "OK", xmlDownload);
 
-                foreach (string FileDP in _seaqrhFiles)
+                foreach (string FileDP in ArchivosAnteriores)
                 {
                     try
                     {
@@ -637,7 +637,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                             // using the row's own Tipo as the expected status.
                             if (dr["Articulo"].ToString() == "69")
                             {
-                                respuestaANASA = GetAriculo69(dr["RFC"].ToString().ToUpper(), dr["Estatus"].ToString());
+                                respuestaANASA = GetArticulo69(dr["RFC"].ToString().ToUpper(), dr["Estatus"].ToString());
                             }
                             else
                             {
@@ -865,7 +865,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
         /// de columnas, y devuelve los totales y las columnas extras encontradas.
         public List<string> VerificarColumnasDocAndBD(string FilePath, int Fila, string BookNameP, DataSet ds, string Catalogo)
         {
-            int totalCols69, totalColumnasDoc = 0, totalColueBD = 0;
+            int difColumnas, totalColumnasDoc = 0, totalColueBD = 0;
             CLS_ListanegraDAO ListaDAL = new CLS_ListanegraDAO
             {
                 ConnectionString = ConnectionString,
@@ -909,12 +909,12 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             // A positive difference means the document has more columns than the table. Example:
             // 12 in the document and 10 in the database gives 2, and header cells 10 and 11 are
             // listed as extras.
-            totalCols69 = totalColumnasDoc - totalColueBD;
+            difColumnas = totalColumnasDoc - totalColueBD;
 
             ParamsImport.Add(totalColueBD.ToString());
             ParamsImport.Add(totalColumnasDoc.ToString());
-            ParamsImport.Add(totalCols69.ToString());
-            if (totalCols69 > 0)
+            ParamsImport.Add(difColumnas.ToString());
+            if (difColumnas > 0)
             {
                 for (int i = totalColueBD; i <= totalColumnasDoc - 1; i++)
                 {
@@ -975,12 +975,12 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             Dt_Pruebas.Columns.Add("Respuesta", typeof(string));
             Dt_Pruebas.Columns.Add("Resultado", typeof(string));
         }
-        /// <method>GetAriculo69</method>
+        /// <method>GetArticulo69</method>
         /// <summary>Consulta articulo 69
         /// <param name="RFC"></param>
         /// <param name="Tipo"></param>
         /// <returns></returns>
-        public string GetAriculo69(string RFC, string Tipo)
+        public string GetArticulo69(string RFC, string Tipo)
         {
             try
             {
@@ -1122,7 +1122,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                                             // Layout lookup for the current column. PosicionSAT is
                                             // 1-based, hence the "- 1" wherever it indexes the
                                             // source row. If no layout entry exists, indexing
-                                            // drdrFieldc[0] throws; the catch below records that
+                                            // drFieldc[0] throws; the catch below records that
                                             // as a row error and moves on to the next column.
                                             drFieldc = Ds_A.Tables["Field"].Select(string.Format("Fields_Id={0} and FieldLORVAVEX='{1}'", FieldsIdActual, dc.ColumnName));
                                             #region VALIDAR RFC
@@ -1523,7 +1523,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
         /// <method>GetPositionsArt69And69B</method>
         /// <returns>void</returns>
         /// <summary>Obtiene la fila y columna inicial, el grupo de campos y la posicion del tipo del catalogo indicado
-        public void GetPositionsArt69And69B(DataSet ds, string Catalogo, string A69)
+        public void GetPositionsArt69And69B(DataSet ds, string Catalogo, string Articulo)
         {
             // Reads the catalog's start row and column, its field group and the 1-based position
             // of the key column. The results are stored in instance fields shared by the other
@@ -1551,14 +1551,14 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                             if (ds != null && ds.Tables.Contains("Field") && ds.Tables["Field"].Rows.Count > 0)
                             {
                                 FieldsIdActual = Convert.ToInt32(drfs[0]["Fields_Id"]);
-                                DataRow[] drfscht = ds.Tables["Field"].Select(string.Format("Fields_Id={0}", drfs[0]["Fields_Id"]));
-                                foreach (DataRow item in drfscht)
+                                DataRow[] drCampos = ds.Tables["Field"].Select(string.Format("Fields_Id={0}", drfs[0]["Fields_Id"]));
+                                foreach (DataRow item in drCampos)
                                 {
                                     // For 69B the key is always the non-excluded RFC column. For
                                     // 69 it is the non-excluded Tipo column. Whichever of Tipo or
                                     // RFC comes first in the field list wins, so if RFC comes
                                     // first, the RFC column becomes the key and SinTipo is set.
-                                    if (A69 == "69B")
+                                    if (Articulo == "69B")
                                     {
                                         if (item["FieldLORVAVEX"].ToString() == "RFC" && item["Excluir"].ToString() == "0")
                                         {
@@ -1653,14 +1653,14 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             {
                 int Catalogo_Id = 0;
                 string Tabla = string.Empty;
-                string PathUpdateSQL;
+                string ScriptUpdateSQL;
                 // The first call starts from the template file. Later calls keep editing the
                 // partly filled text. Calling this again with the template already consumed finds
                 // no placeholders and changes nothing.
                 if (string.IsNullOrEmpty(CadenaScripsUpdateLN))
-                    PathUpdateSQL = File.ReadAllText(ConfigListaNegraInfo.DirscriptsUPDATETMP);
+                    ScriptUpdateSQL = File.ReadAllText(ConfigListaNegraInfo.DirscriptsUPDATETMP);
                 else
-                    PathUpdateSQL = CadenaScripsUpdateLN;
+                    ScriptUpdateSQL = CadenaScripsUpdateLN;
                 string NameFieldAux = string.Empty;
                 string NameFieldInLN = string.Empty;
                 string UpdateLN = string.Empty;
@@ -1679,11 +1679,11 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                             DataRow[] drfs = ds.Tables["Fields"].Select(string.Format("Catalogo_Id={0}", Catalogo_Id));
                             if (ds != null && ds.Tables.Contains("Field") && ds.Tables["Field"].Rows.Count > 0)
                             {
-                                DataRow[] drfscht = ds.Tables["Field"].Select(string.Format("Fields_Id={0}", drfs[0]["Fields_Id"]));
+                                DataRow[] drCampos = ds.Tables["Field"].Select(string.Format("Fields_Id={0}", drfs[0]["Fields_Id"]));
                                 NameFieldAux = string.Empty;
                                 NameFieldInLN = string.Empty;
                                 UpdateLN = string.Empty;
-                                foreach (DataRow item2 in drfscht)
+                                foreach (DataRow item2 in drCampos)
                                 {
                                     // Tipo is left out of all three lists; the script is expected
                                     // to handle Tipo itself.
@@ -1829,10 +1829,10 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                                 // Plain text replace: a table name that is a prefix of another,
                                 // such as "fileA" and "fileAB", would also match inside the longer
                                 // placeholder.
-                                PathUpdateSQL = PathUpdateSQL.Replace("@" + Tabla + "XML", NameFieldAux);
-                                PathUpdateSQL = PathUpdateSQL.Replace("@" + Tabla + "DB", NameFieldInLN);
-                                PathUpdateSQL = PathUpdateSQL.Replace("@" + Tabla + "UPDATE", UpdateLN);
-                                CadenaScripsUpdateLN = PathUpdateSQL;
+                                ScriptUpdateSQL = ScriptUpdateSQL.Replace("@" + Tabla + "XML", NameFieldAux);
+                                ScriptUpdateSQL = ScriptUpdateSQL.Replace("@" + Tabla + "DB", NameFieldInLN);
+                                ScriptUpdateSQL = ScriptUpdateSQL.Replace("@" + Tabla + "UPDATE", UpdateLN);
+                                CadenaScripsUpdateLN = ScriptUpdateSQL;
                             }
                         }
                     }
@@ -2411,7 +2411,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
             };
             try
             {
-                string DuplicadosMsg = Error == null ? "" : Error;
+                string MensajeError = Error == null ? "" : Error;
                 List<string> toArray = ConfigListaNegraInfo.AdminEmail.Split(';').ToList();
                 List<string> ccArray = new List<string>();
                 if (!string.IsNullOrEmpty(ConfigListaNegraInfo.CCEmail))
@@ -2424,7 +2424,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer
                 {
                     CLS_Email.SendEmailMessage(ConfigListaNegraInfo.SmtpServer, ConfigListaNegraInfo.SmtpPort, ConfigListaNegraInfo.SmtpUserName, ConfigListaNegraInfo.SmtpPassword, ConfigListaNegraInfo.EmailSender,
                "Verificacion de espacio en disco duro.", toArray,
-               "Verificacion de espacio en disco duro, para descarga de listas negras.", DuplicadosMsg, false, true, null, ConfigListaNegraInfo.SmtpSSL, !string.IsNullOrEmpty(ConfigListaNegraInfo.CCEmail) ? ccArray : null);
+               "Verificacion de espacio en disco duro, para descarga de listas negras.", MensajeError, false, true, null, ConfigListaNegraInfo.SmtpSSL, !string.IsNullOrEmpty(ConfigListaNegraInfo.CCEmail) ? ccArray : null);
                 }
             }
             catch (Exception e)
