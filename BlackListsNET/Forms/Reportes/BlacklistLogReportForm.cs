@@ -50,12 +50,12 @@ namespace BlackListsNET.Forms.Reportes
         }
         private void AbrirAyuda()
         {
-            CompanySelectionDialog winhbc = new CompanySelectionDialog();
-            winhbc.ShowDialog();
+            CompanySelectionDialog dialogoEmpresas = new CompanySelectionDialog();
+            dialogoEmpresas.ShowDialog();
             // Read before checking Seleccionar, so a cancelled dialog still overwrites the stored
             // selection.
-            DtEmpresa = winhbc.dtConcentrado;
-            if (winhbc.Seleccionar)
+            DtEmpresa = dialogoEmpresas.dtConcentrado;
+            if (dialogoEmpresas.Seleccionar)
             {
                 // An accepted dialog with no rows is shown as a configuration message rather than
                 // starting a run with nothing to check.
@@ -79,7 +79,7 @@ namespace BlackListsNET.Forms.Reportes
             {
                 MessageBox.Show("Proceso Cancelado", "Generar", MessageBoxButtons.OK);
             }
-            winhbc.Dispose();
+            dialogoEmpresas.Dispose();
         }
         #endregion
         private void BlacklistLogReportForm_Load(object sender, EventArgs e)
