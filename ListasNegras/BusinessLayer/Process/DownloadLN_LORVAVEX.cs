@@ -458,7 +458,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 EnviarResultadosDescargas(ref result, ResultUpdateOrInsertLN, Archivos, ExcelNoEncontrados, Fallo, false, ref listasBAL, ref listaDAL);
                 if (!result) { throw new Exception(); }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 this.HasError = true;
                 // Progress is relabelled to the mailing step so the monitoring server reports the
@@ -512,7 +512,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
                 if (!result) { throw new Exception(); }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 HasError = true;
                 ProcesoActual = "Enviar resultados descarga."; IDProcesoActual = "2";
