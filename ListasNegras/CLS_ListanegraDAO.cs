@@ -404,7 +404,6 @@ public class CLS_ListanegraDAO
             DataTable dt = new DataTable();
             string ListNewFields = string.Empty;
             ListColumns.Columns.Add("COLUMN_NAME", typeof(string));
-            List<DataRow> ListNewColumn = new List<DataRow>();
             DataRow[] rows;
             StringBuilder st = new StringBuilder();
 
