@@ -198,7 +198,7 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
             }
         }
 
-        #region
+        #region Eventos
         private void Callback_GralCallBack(object sender, CLS_BackgroundResponse e)
         {
             if (this.LorvavexProcess != null && this.LorvavexProcess.FORM)

@@ -267,30 +267,27 @@ namespace LORVAVEX.MINETRA.Satelites.ListasNegras.Core.BusinessLayer.Process
         {
             try
             {
-                try
+                bool result = true;
+                this.callback.FireEvent(new CLS_BackgroundResponseInfo
                 {
-                    bool result = true;
-                    this.callback.FireEvent(new CLS_BackgroundResponseInfo
-                    {
-                        StepCustom = "SHOWLOADING",
-                        MssgDet = "Descargando listas",
-                        MssgGral = "Por favor espere..."
-                    });
-                    ProcesoActual = "Descarga listas negras.";
-                    IDProcesoActual = "1";
-                    this.DownloadLN(ref result);
-                    if (!result)
-                    {
-                        // DownloadLN reports failure through the ref flag rather than by throwing,
-                        // so a failed flag is turned into an exception to reach the shared
-                        // HasError handling.
-                        throw new Exception();
-                    }
-                }
-                catch (Exception)
+                    StepCustom = "SHOWLOADING",
+                    MssgDet = "Descargando listas",
+                    MssgGral = "Por favor espere..."
+                });
+                ProcesoActual = "Descarga listas negras.";
+                IDProcesoActual = "1";
+                this.DownloadLN(ref result);
+                if (!result)
                 {
-                    this.HasError = true;
+                    // DownloadLN reports failure through the ref flag rather than by throwing,
+                    // so a failed flag is turned into an exception to reach the shared
+                    // HasError handling.
+                    throw new Exception();
                 }
+            }
+            catch (Exception)
+            {
+                this.HasError = true;
             }
             finally
             {
